@@ -92,7 +92,7 @@ public static class ExceptionLoggerCommands
             int i = 0;
             var h = 10 / i;
         }
-        catch (Exception)
+        catch (System.Exception)
         {
         }
     }
