@@ -235,15 +235,15 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 switch (tv.TypeCode)
                 {
-                    case 0: if (!WcMatch(DxfNames.Of(Autodesk.AutoCAD.Runtime.RXObject.NativeType(e.GetType())), (string)tv.Value)) return false; break;
-                    case 1: if (!WcMatch(e is DBText t ? t.TextString : e is MText m ? m.Contents : null, (string)tv.Value)) return false; break;
-                    case 2: if (!(e is BlockReference br) || !WcMatch(br.Name, (string)tv.Value)) return false; break;
-                    case 8: if (!WcMatch(e.Layer, (string)tv.Value)) return false; break;
+                    case 0: if (!WcMatch(DxfNames.Of(Autodesk.AutoCAD.Runtime.RXObject.NativeType(e.GetType())), Convert.ToString(tv.Value))) return false; break;
+                    case 1: if (!WcMatch(e is DBText t ? t.TextString : e is MText m ? m.Contents : null, Convert.ToString(tv.Value))) return false; break;
+                    case 2: if (!(e is BlockReference br) || !WcMatch(br.Name, Convert.ToString(tv.Value))) return false; break;
+                    case 8: if (!WcMatch(e.Layer, Convert.ToString(tv.Value))) return false; break;
                     case 62: if (e.ColorIndex != Convert.ToInt32(tv.Value)) return false; break;
-                    case 1001: app = (string)tv.Value; if (e.GetXDataForApplication(app) == null) return false; break;
+                    case 1001: app = Convert.ToString(tv.Value); if (e.GetXDataForApplication(app) == null) return false; break;
                     case 1000:
                         var x = app == null ? e.XData : e.GetXDataForApplication(app);
-                        if (x == null || !x.AsArray().Any(v => v.TypeCode == 1000 && WcMatch(v.Value as string, (string)tv.Value))) return false;
+                        if (x == null || !x.AsArray().Any(v => v.TypeCode == 1000 && WcMatch(v.Value as string, Convert.ToString(tv.Value)))) return false;
                         break;
                 }
             }

@@ -45,6 +45,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public static Point2d Origin => new Point2d(0, 0);
         public double DistanceTo(Point2d p) => (p - this).Length;
+        public double GetDistanceTo(Point2d p) => DistanceTo(p);
         public Vector2d GetVectorTo(Point2d p) => p - this;
         public Point2d Add(Vector2d v) => this + v;
         public Point2d Subtract(Vector2d v) => this - v;

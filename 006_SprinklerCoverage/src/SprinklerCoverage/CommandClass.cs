@@ -162,9 +162,8 @@ namespace SprinklerCoverage
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                // The keyword entered is passed to Toggler unchanged, so Toggler must accept these
-                // keyword strings.
-                Toggler.Toggle(pr.StringResult);
+                // Toggler knows each group by the first word of its keyword.
+                Toggler.Toggle(pr.StringResult.Split(' ')[0]);
                 tr.Commit();
             }
         }

@@ -179,7 +179,7 @@ namespace SprinklerCoverage
             SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
             {
                 new TypedValue(0, "LWPOLYLINE"),
-                new TypedValue(8, NSVLayers.NSVWalls.ToString())
+                new TypedValue(8, NSVLayers.NSVWall.ToString())
             });
 
             Editor editor = _doc.Editor;
@@ -193,7 +193,7 @@ namespace SprinklerCoverage
             {
                 foreach (ObjectId objectId in result.Value.GetObjectIds())
                 {
-                    ZalriRex.Polyline polyline = transaction.GetObject(objectId, OpenMode.ForWrite) as ZalriRex.Polyline;
+                    ZalriRex.Polyline polyline = new ZalriRex.Polyline(transaction.GetObject(objectId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Polyline);
 
                     if (Check.IsPointInside(polyline, position))
                     {

@@ -31,7 +31,7 @@ namespace SprinklerCoverage
             _ed = Application.DocumentManager.MdiActiveDocument.Editor;
             _tr = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.TopTransaction;
 
-            //get all covered hatches (All in Center layer with XDATA "FindACA")
+            //get all covered hatches (All in NSVLayout layer with XDATA "FindACA")
             var sf = new SelectionFilter
                 (
                     new[]
@@ -39,7 +39,7 @@ namespace SprinklerCoverage
                       new TypedValue((int)DxfCode.Start, "HATCH"),
                       new TypedValue((int)DxfCode.ExtendedData, "type:CoveredHatch"),
                       new TypedValue((int)DxfCode.ExtendedDataRegAppName, "FindACA"),
-                      new TypedValue((int)DxfCode.LayerName, NSVLIBConstants.Enums.NSVLayers.Center)
+                      new TypedValue((int)DxfCode.LayerName, NSVLIBConstants.Enums.NSVLayers.NSVLayout)
                 });
 
             // Searches the whole drawing; with no match the list stays empty and toggling does
