@@ -60,7 +60,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void ShowAlertDialog(string message) => Core.Application.ShowAlertDialog(message);
         public static event EventHandler Idle { add => Core.Application.Idle += value; remove => Core.Application.Idle -= value; }
         public static bool IsQuiescent => Core.Application.IsQuiescent;
-        /// <summary>The late-bound application object: only ZoomExtents is offered.</summary>
+        /// <summary>The late-bound application object: only ZoomExtents and ZoomWindow are offered.</summary>
         public static object AcadApplication { get; } = new ComApplication();
         public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form form) => form.ShowDialog();
         public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form form, bool persist) => form.ShowDialog();
@@ -69,6 +69,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class ComApplication
     {
+        public void ZoomWindow(double[] lowerLeft, double[] upperRight) =>
+            Core.Application.DocumentManager.MdiActiveDocument.Editor.SetCurrentView(new ViewTableRecord { CenterPoint = new Point2d((lowerLeft[0] + upperRight[0]) / 2, (lowerLeft[1] + upperRight[1]) / 2), Height = System.Math.Abs(upperRight[1] - lowerLeft[1]), Width = System.Math.Abs(upperRight[0] - lowerLeft[0]) });
         public void ZoomExtents()
         {
             var doc = Core.Application.DocumentManager.MdiActiveDocument;

@@ -150,6 +150,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void RecordGraphicsModified(bool setModified) { }
         public void Draw() { }
         public virtual Extents3d GeometricExtents => Extents3d.Of(ExtentPoints());
+        public Extents3d? Bounds { get { try { return GeometricExtents; } catch (Autodesk.AutoCAD.Runtime.Exception) { return null; } } }
         internal virtual IEnumerable<Point3d> ExtentPoints() { yield break; }
         public virtual void TransformBy(Matrix3d m) { }
         public Entity GetTransformedCopy(Matrix3d m) { var c = (Entity)Clone(); c.TransformBy(m); return c; }
@@ -242,12 +243,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Rotation { get => G("Rotation", 0.0); set => S("Rotation", value); }
         public AttachmentPoint Attachment { get => (AttachmentPoint)G("Attachment", 1); set => S("Attachment", (int)value); }
         public ObjectId TextStyleId { get; set; }
+        public double Height { get => G("Height", 0.0); set => S("Height", value); }
+        public double ActualWidth => GeometricExtents.MaxPoint.X - GeometricExtents.MinPoint.X;
+        public double ActualHeight => GeometricExtents.MaxPoint.Y - GeometricExtents.MinPoint.Y;
         internal override IEnumerable<Point3d> ExtentPoints()
         {
-            var lines = Text.Split('\n');
-            var w = Math.Max(Width, lines.Max(l => l.Length) * TextHeight * 0.8);
+            // an inline height code (\H followed by a number) sets the height of the text after it
+            var h = System.Text.RegularExpressions.Regex.Match(Contents, @"^\\H\s*([0-9.]+)");
+            double height = h.Success ? double.Parse(h.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : TextHeight;
+            var lines = (h.Success ? Contents.Substring(h.Length).TrimStart(';') : Text).Split('\n');
+            var w = Math.Max(Width, lines.Max(l => l.Length) * height * 0.8);
             yield return Location;
-            yield return new Point3d(Location.X + w, Location.Y - lines.Length * TextHeight * 1.6, Location.Z);
+            yield return new Point3d(Location.X + w, Location.Y - lines.Length * height * 1.6, Location.Z);
         }
         public override void TransformBy(Matrix3d m) { Location = Location.TransformBy(m); TextHeight *= m.ScaleFactor; }
     }

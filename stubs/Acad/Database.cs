@@ -131,6 +131,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId CurrentSpaceId => ((BlockTable)Open(BlockTableId, false))[BlockTableRecord.ModelSpace];
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle => ((TextStyleTable)Open(TextStyleTableId, false))["Standard"];
+        public ObjectId Tablestyle => ObjectId.Null;
         public int Pdmode { get; set; }
         public double Pdsize { get; set; }
         public bool UndoRecording { get; private set; } = true;

@@ -3,7 +3,7 @@
 // [CommandMethod] of a loaded assembly), or one of the host's own: LIST (entities of model
 // space), SAVE [file], QUIT. The lines after a command answer its prompts; a line starting with
 // '>' drives an open dialog: ">name=value" sets the control named (or labelled) name, ">name"
-// clicks it.
+// clicks it, ">name?" prints its text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,8 @@ namespace CadHost
             HostIO.Input = prompt => { Console.Write(prompt); var l = NextAnswer(); Console.WriteLine(l ?? "*cancel*"); return l; };
             HostIO.Output = Console.Write;
             System.Windows.Forms.Application.Idle += (o, e) => DriveDialogs(true);
+            // A failure inside a window message (such as a Windows-only paint call) ends that message only, as on the CAD host.
+            System.Windows.Forms.Application.ThreadException += (o, e) => Console.WriteLine("[window message failed: " + e.Exception.Message + "]");
             var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Open(file);
             Console.WriteLine("Drawing: " + (doc.IsNamedDrawing ? file : "(new)"));
             LoadPlugins(AppDomain.CurrentDomain.BaseDirectory);
@@ -89,10 +91,11 @@ namespace CadHost
                     Read();
                     Console.WriteLine(line);
                     var eq = line.IndexOf('=');
-                    var name = (eq < 0 ? line.Substring(1) : line.Substring(1, eq - 1)).Trim();
+                    var name = (eq < 0 ? line.Substring(1) : line.Substring(1, eq - 1)).Trim().TrimEnd('?');
                     var control = Find(form, name);
                     if (control == null) { Console.WriteLine("No control \"" + name + "\" in " + form.Text); continue; }
-                    if (eq < 0)
+                    if (eq < 0 && line.EndsWith("?")) Console.WriteLine(name + " = " + control.Text);
+                    else if (eq < 0)
                     {
                         if (control is System.Windows.Forms.Button b) b.PerformClick();
                         else typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
