@@ -226,7 +226,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d GetPointAtDist(double d) => GetPointAtParameter(GetParameterAtDistance(d));
         public Vector3d GetFirstDerivative(double u) { var (i, t) = FromParam(u); var v = Segs()[i].Tangent(t); return new Vector3d(v.X, v.Y, 0); }
         public Vector3d GetFirstDerivative(Point3d p) => GetFirstDerivative(GetParameterAtPoint(p));
-        public Plane GetPlane() => new Plane(new Point3d(0, 0, Z), Vector3d.ZAxis);
+        public override Plane GetPlane() => new Plane(new Point3d(0, 0, Z), Vector3d.ZAxis);
         public override void Explode(DBObjectCollection result)
         {
             foreach (var s in Segs())

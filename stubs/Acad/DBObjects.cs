@@ -153,6 +153,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Extents3d? Bounds { get { try { return GeometricExtents; } catch (Autodesk.AutoCAD.Runtime.Exception) { return null; } } }
         internal virtual IEnumerable<Point3d> ExtentPoints() { yield break; }
         public virtual void TransformBy(Matrix3d m) { }
+        public virtual Plane GetPlane() => new Plane(ExtentPoints().DefaultIfEmpty(Point3d.Origin).First(), Vector3d.ZAxis);
         public Entity GetTransformedCopy(Matrix3d m) { var c = (Entity)Clone(); c.TransformBy(m); return c; }
         public virtual void Explode(DBObjectCollection result) => throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable, "cannot explode " + GetType().Name);
         public void IntersectWith(Entity other, Intersect mode, Point3dCollection points, IntPtr thisGsMarker, IntPtr otherGsMarker)

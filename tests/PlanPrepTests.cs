@@ -1,0 +1,14 @@
+using Xunit;
+
+public class PlanPrepTests
+{
+    [Fact]
+    public void FlattenLaysSelectedEntitiesOnZeroHeight()
+    {
+        var output = Host.Run("plan3d.dwg.txt", "FLATTEN", "ALL", "", "LIST");
+        Assert.Contains("StartPoint=(0,0,0) EndPoint=(1000,0,0)", output);
+        Assert.Contains("Center=(500,500,0)", output);
+        Assert.Contains("Ellipse layer=0 Center=(800,800,0)", output);
+        Assert.Contains("Position=(100,900,0)", output);
+    }
+}
