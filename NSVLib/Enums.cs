@@ -14,4 +14,7 @@ namespace NSVLIBConstants.Enums
     public enum SprinklerType { StandardSpray, Extended, Residential, ESFR, CMSA }
 
     public enum SprinklerOrientation { Pendent, Sidewall }
+
+    /// <summary>Categories of the heads library; NoName is no category.</summary>
+    public enum SprinklerCategoryName { NoName, StandardSpray, ExtendedCoverage, Residential, Dry }
 }

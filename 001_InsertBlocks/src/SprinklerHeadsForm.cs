@@ -25,7 +25,7 @@ using System.IO;
 
 using NSVLibUtils;
 using NSVLIBConstants;
-using static NSVLIBConstants.Enums;
+using NSVLIBConstants.Enums;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Image = System.Drawing.Image;
@@ -1503,7 +1503,7 @@ namespace InsertBlocks
                     extendedCoverageListBox.Items.Remove(item);
                     PicBox.Image = null;
 
-                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.StandardSpray, _namedDictionary);
+                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.ExtendedCoverage, _namedDictionary);
                     createPicBox();
                     PicBox.Refresh();
                 }
@@ -1513,7 +1513,7 @@ namespace InsertBlocks
                     residentialListBox.Items.Remove(item);
                     PicBox.Image = null;
 
-                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.StandardSpray, _namedDictionary);
+                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.Residential, _namedDictionary);
 
                     createPicBox();
                     PicBox.Refresh();
@@ -1524,7 +1524,7 @@ namespace InsertBlocks
                     dryListBox.Items.Remove(item);
                     PicBox.Image = null;
 
-                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.StandardSpray, _namedDictionary);
+                    DatabaseUtils.RemoveBlockFromSideDb(item.ToString(), new HeadsAddress(), SprinklerCategoryName.Dry, _namedDictionary);
 
                     createPicBox();
                     PicBox.Refresh();

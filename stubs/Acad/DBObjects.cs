@@ -530,7 +530,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return new ObjectId(Database, G("DrawOrder", 0L));
             }
         }
-        public System.Drawing.Bitmap PreviewIcon { get => G<System.Drawing.Bitmap>("Preview"); set => S("Preview", value); }
+        /// <summary>A 150 x 90 picture of the definition's curves, drawn as the host draws block thumbnails.</summary>
+        public System.Drawing.Bitmap PreviewIcon { get => G<System.Drawing.Bitmap>("Preview") ?? DrawPreview(); set => S("Preview", value); }
+        System.Drawing.Bitmap DrawPreview()
+        {
+            var curves = this.Cast<ObjectId>().Select(id => Database.Open(id, false)).OfType<Curve>().ToList();
+            var bmp = new System.Drawing.Bitmap(150, 90);
+            if (curves.Count == 0) return bmp;
+            var ex = Extents3d.Of(curves.SelectMany(c => c.ExtentPoints()));
+            double w = ex.MaxPoint.X - ex.MinPoint.X, h = ex.MaxPoint.Y - ex.MinPoint.Y, f = Math.Min(140 / Math.Max(w, 1e-9), 80 / Math.Max(h, 1e-9));
+            using (var g = System.Drawing.Graphics.FromImage(bmp))
+                foreach (var c in curves)
+                    g.DrawLines(System.Drawing.Pens.Black, Enumerable.Range(0, 65).Select(i => c.GetPointAtParameter(c.StartParam + (c.EndParam - c.StartParam) * i / 64))
+                        .Select(p => new System.Drawing.PointF((float)(75 + (p.X - (ex.MinPoint.X + w / 2)) * f), (float)(45 - (p.Y - (ex.MinPoint.Y + h / 2)) * f))).ToArray());
+            return bmp;
+        }
         /// <summary>Live entities in draw order (the draw order table first, then the rest as appended).</summary>
         public IEnumerator GetEnumerator()
         {

@@ -2,8 +2,8 @@
 // found beside it, and reads commands from standard input. A line is a command name (any
 // [CommandMethod] of a loaded assembly), or one of the host's own: LIST (entities of model
 // space), SAVE [file], QUIT. The lines after a command answer its prompts; a line starting with
-// '>' drives an open dialog: ">name=value" sets the control named (or labelled) name, ">name"
-// clicks it, ">name?" prints its text.
+// '>' drives an open dialog: ">name=value" sets the control named (or labelled) name (on a
+// checked list, checks that item), ">name" clicks it, ">name?" prints its text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -128,6 +128,7 @@ namespace CadHost
                 case System.Windows.Forms.CheckBox k: k.Checked = value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase) || value.Equals("on", StringComparison.OrdinalIgnoreCase); break;
                 case System.Windows.Forms.RadioButton r: r.Checked = true; break;
                 case System.Windows.Forms.NumericUpDown n: n.Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
+                case System.Windows.Forms.CheckedListBox k: k.SetItemChecked(k.Items.IndexOf(value), true); break;
                 case System.Windows.Forms.ListControl l:
                     var items = l is System.Windows.Forms.ComboBox cb ? (IList<object>)cb.Items.Cast<object>().ToList() : ((System.Windows.Forms.ListBox)l).Items.Cast<object>().ToList();
                     var i = items.ToList().FindIndex(o => l.GetItemText(o) == value);

@@ -1,0 +1,29 @@
+using System.IO;
+using Xunit;
+
+public class InsertBlocksTests
+{
+    [Fact]
+    public void InsertedHeadKeepsItsSpecForTheNextInsert()
+    {
+        var output = Host.Run("room.dwg.txt", "NSH", ">lstBoxAllCategories=PENDENT EC", ">makeCombo=Acme", ">kfactorCombo=5.6",
+            ">txtBoxScale=2", ">buttInsert", "2500,2000", "LIST", "NSH", ">lstBoxAllCategories=PENDENT EC", ">makeCombo?", ">kfactorCombo?");
+        Assert.Contains("Position=(2500,2000,0) Btr=", output);
+        Assert.Contains("ScaleFactors=s(2,2,2) Atts=[h", output);
+        Assert.Contains("makeCombo = Acme", output);
+        Assert.Contains("kfactorCombo = 5.6", output);
+    }
+
+    [Fact]
+    public void DeletingAnExtendedCoverageHeadTakesItOffTheLibrary()
+    {
+        var library = Path.Combine(System.AppContext.BaseDirectory, "SprinklerHeads.dwg");
+        var saved = File.ReadAllText(library);
+        try
+        {
+            Host.Run("room.dwg.txt", "NSH", ">waterButton", ">removeButton", ">checkedlstbox_valves=PENDENT EC", ">deleteButton");
+            Assert.DoesNotContain("Keys=[s \"PENDENT EC\"]", File.ReadAllText(library));
+        }
+        finally { File.WriteAllText(library, saved); }
+    }
+}
