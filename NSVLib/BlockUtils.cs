@@ -1,5 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using System.Drawing;
 
 namespace NSVLibUtils
@@ -50,6 +51,36 @@ namespace NSVLibUtils
                 tr.Commit();
                 return blocks.Has(blockName);
             }
+        }
+    }
+
+    public static class BlockReferenceExtensions
+    {
+        /// <summary>The block's own name; for a dynamic block, the name of its dynamic definition.</summary>
+        public static string TrueName(this BlockReference block) =>
+            block.IsDynamicBlock ? ((BlockTableRecord)block.DynamicBlockTableRecord.GetObject(OpenMode.ForRead)).Name : block.Name;
+    }
+
+    /// <summary>Rectangular outlines of block references.</summary>
+    public static class BlockBoundingBox
+    {
+        /// <summary>
+        /// The rectangle around the reference's extents, moved by the transform (that of the
+        /// blocks holding it); null when the id is null.
+        /// </summary>
+        public static Polyline StandardPolylineCreator(Transaction tr, ObjectId blockReferenceId, Matrix3d transform)
+        {
+            if (blockReferenceId.IsNull) return null;
+            var reference = (Entity)tr.GetObject(blockReferenceId, OpenMode.ForRead).Clone();
+            reference.TransformBy(transform);
+            Extents3d extents = reference.GeometricExtents;
+            var outline = new Polyline();
+            outline.AddVertexAt(0, new Point2d(extents.MinPoint.X, extents.MinPoint.Y), 0, 0, 0);
+            outline.AddVertexAt(1, new Point2d(extents.MaxPoint.X, extents.MinPoint.Y), 0, 0, 0);
+            outline.AddVertexAt(2, new Point2d(extents.MaxPoint.X, extents.MaxPoint.Y), 0, 0, 0);
+            outline.AddVertexAt(3, new Point2d(extents.MinPoint.X, extents.MaxPoint.Y), 0, 0, 0);
+            outline.Closed = true;
+            return outline;
         }
     }
 }

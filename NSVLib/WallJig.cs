@@ -1,3 +1,4 @@
+using System;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -51,5 +52,35 @@ namespace NSVJigPolyline
 
         /// <summary>Where the next vertex goes for a picked point.</summary>
         protected virtual Point3d Place(Point3d previous, Point3d picked) => picked;
+    }
+
+    /// <summary>Like the unaligned wall, but each segment runs along X or along Y, whichever the pick is nearer.</summary>
+    public class CreateAlignedWall : CreateUnAlignedWall
+    {
+        public CreateAlignedWall(Unit unit, bool closed) : base(unit, closed) { }
+
+        protected override Point3d Place(Point3d previous, Point3d picked) =>
+            Math.Abs(picked.X - previous.X) >= Math.Abs(picked.Y - previous.Y)
+                ? new Point3d(picked.X, previous.Y, previous.Z)
+                : new Point3d(previous.X, picked.Y, previous.Z);
+    }
+
+    /// <summary>An aligned outline across the room whose first and last vertices are put on the wall.</summary>
+    public class CreateAlignedSoffit : CreateAlignedWall
+    {
+        private readonly Polyline _wall;
+
+        public CreateAlignedSoffit(Unit unit, Polyline wall, bool closed) : base(unit, closed) => _wall = wall;
+
+        public new Polyline Move()
+        {
+            Polyline pline = base.Move();
+            foreach (int i in new[] { 0, pline.NumberOfVertices - 1 })
+            {
+                Point3d onWall = _wall.GetClosestPointTo(pline.GetPoint3dAt(i), false);
+                pline.SetPointAt(i, new Point2d(onWall.X, onWall.Y));
+            }
+            return pline;
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using ZalriRex;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using BRAVOTRALibUtils;
+using NSVLibUtils;
 using Gile.AutoCAD.R20.Geometry;
 using Polyline = ZalriRex.Polyline;
 using Line = ZalriRex.Line;

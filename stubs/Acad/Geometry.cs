@@ -28,6 +28,8 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetAngleTo(Vector2d v) { var c = DotProduct(v) / (Length * v.Length); return Math.Acos(Math.Max(-1, Math.Min(1, c))); }
         public Vector2d GetPerpendicularVector() => new Vector2d(-Y, X);
         public Vector2d Negate() => new Vector2d(-X, -Y);
+        public Vector2d Add(Vector2d v) => this + v;
+        public Vector3d Convert3d() => new Vector3d(X, Y, 0);
         public bool IsParallelTo(Vector2d v) => Math.Abs(X * v.Y - Y * v.X) <= 1e-9 * Length * v.Length;
         public Vector2d RotateBy(double a) => new Vector2d(X * Math.Cos(a) - Y * Math.Sin(a), X * Math.Sin(a) + Y * Math.Cos(a));
         public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
@@ -270,6 +272,18 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d MidPoint => StartPoint + (EndPoint - StartPoint) / 2;
         public double Length => StartPoint.DistanceTo(EndPoint);
         public Vector3d Direction => (EndPoint - StartPoint).GetNormal();
+        public PointOnCurve3d GetClosestPointTo(Point3d p)
+        {
+            var d = EndPoint - StartPoint;
+            var t = d.Length == 0 ? 0 : Math.Max(0, Math.Min(1, (p - StartPoint).DotProduct(d) / d.DotProduct(d)));
+            return new PointOnCurve3d(StartPoint + d * t);
+        }
+    }
+
+    public class PointOnCurve3d
+    {
+        internal PointOnCurve3d(Point3d p) { Point = p; }
+        public Point3d Point { get; }
     }
 
     public class LineSegment2d : Curve2d

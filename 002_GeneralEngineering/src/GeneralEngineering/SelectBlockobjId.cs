@@ -8,6 +8,7 @@ using System;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.PlottingServices;
+using NSVLibUtils;
 
 namespace GeneralEngineering
 {

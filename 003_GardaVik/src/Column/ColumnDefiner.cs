@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using NSVLIBConstants.Enums;
-using BRAVOTRALibUtils;
+using NSVLibUtils;
 using System.Collections.Generic;
 
 namespace GardaVik.Column

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using NSVLIBConstants;
 using NSVLIBConstants.Enums;
-using BRAVOTRALibUtils;
+using NSVLibUtils;
 using System.Collections.Generic;
 
 namespace GardaVik.Column

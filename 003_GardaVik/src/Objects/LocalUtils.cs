@@ -18,7 +18,7 @@ namespace GardaVik.Objects
 {
     internal static class LocalUtils
     {
-        public static Point3d FindReflectionOnPolyline(Point3d pt, ZalriRex.Polyline pl, double MAXVALUE = 100000)
+        public static Point3d FindReflectionOnPolyline(this Point3d pt, ZalriRex.Polyline pl, double MAXVALUE = 100000)
         {
             Point3d closestPoint = pt.Add(new Vector3d(MAXVALUE, MAXVALUE, MAXVALUE));
             int num = pl.Closed ? pl.NumberOfVertices : pl.NumberOfVertices - 1;

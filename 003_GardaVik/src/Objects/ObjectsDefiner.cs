@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using NSVLIBConstants.Enums;
-using NSVLIBConstants.Enums.NSVObjects;
+using static NSVLIBConstants.Enums.NSVObjects;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 
 namespace GardaVik.Objects

@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using NSVLIBConstants.Enums;
-using NSVLIBConstants.Enums.NSVObjects;
+using static NSVLIBConstants.Enums.NSVObjects;
 using NSVLibUtils.Welmebex;
 using StandardUtils.NSVObjects;
 

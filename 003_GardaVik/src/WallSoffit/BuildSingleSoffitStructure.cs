@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using BRAVOTRALibUtils;
+using NSVLibUtils;
 using NSVLIBConstants;
 using ZalriRex;
 
@@ -111,7 +111,7 @@ namespace GardaVik.WallSoffit
                         if (returnValue.Item1 == "yes")
                         {
                             _wallSegment = returnValue.Item2;
-                            _region = new ZalriRex.Region(BRAVOTRALibUtils.Welmebex.Utilities.ToRegion(returnValue.Item3));
+                            _region = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(returnValue.Item3));
                             _completePolyline = returnValue.Item3;
                         }
                         else
@@ -149,7 +149,7 @@ namespace GardaVik.WallSoffit
                 }
                 // This also runs after a rejection, when _completePolyline is null; the catch
                 // below then turns the result into the generic error.
-                _region = new ZalriRex.Region(BRAVOTRALibUtils.Welmebex.Utilities.ToRegion(_completePolyline));
+                _region = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(_completePolyline));
 
             }
             catch (Exception)
@@ -236,7 +236,7 @@ namespace GardaVik.WallSoffit
                 // again.
                 do
                 {
-                    var hatchOnSmallerPolyline = BRAVOTRALibUtils.Welmebex.Utilities.ToHatch(BRAVOTRALibUtils.Welmebex.Utilities.ToRegion(polylineToReverse), 51, 80);
+                    var hatchOnSmallerPolyline = NSVLibUtils.Welmebex.Utilities.ToHatch(NSVLibUtils.Welmebex.Utilities.ToRegion(polylineToReverse), 51, 80);
                      ObjectsUtils.DrawObjects(new Entity[] { hatchOnSmallerPolyline });
                      _db.TransactionManager.QueueForGraphicsFlush();
 
@@ -497,7 +497,7 @@ namespace GardaVik.WallSoffit
             var soffitAsRegionCollectionRegion = new ZalriRex.Region(Autodesk.AutoCAD.DatabaseServices.Region.CreateFromCurves(
                 new DBObjectCollection { _soffitFace })[0] as Autodesk.AutoCAD.DatabaseServices.Region);
 
-            var wallAsRegion = new ZalriRex.Region(BRAVOTRALibUtils.Welmebex.Utilities.ToRegion(_wallPl).Clone()
+            var wallAsRegion = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(_wallPl).Clone()
                 as Autodesk.AutoCAD.DatabaseServices.Region);
             wallAsRegion.BooleanOperation(BooleanOperationType.BoolSubtract, soffitAsRegionCollectionRegion);
             return wallAsRegion;

@@ -1,5 +1,5 @@
 using System;
-using StandardUtils.Logging;
+using AcMgdLib.Diagnostics;
 using ZalriRex;
 using NSVLibUtils;
 using GardaVik.Properties;
