@@ -65,21 +65,20 @@ namespace NSVLibUtils
     public static class BlockBoundingBox
     {
         /// <summary>
-        /// The rectangle around the reference's extents, moved by the transform (that of the
+        /// The rectangle around the reference's extents, then moved by the transform (that of the
         /// blocks holding it); null when the id is null.
         /// </summary>
         public static Polyline StandardPolylineCreator(Transaction tr, ObjectId blockReferenceId, Matrix3d transform)
         {
             if (blockReferenceId.IsNull) return null;
-            var reference = (Entity)tr.GetObject(blockReferenceId, OpenMode.ForRead).Clone();
-            reference.TransformBy(transform);
-            Extents3d extents = reference.GeometricExtents;
+            Extents3d extents = ((Entity)tr.GetObject(blockReferenceId, OpenMode.ForRead)).GeometricExtents;
             var outline = new Polyline();
             outline.AddVertexAt(0, new Point2d(extents.MinPoint.X, extents.MinPoint.Y), 0, 0, 0);
             outline.AddVertexAt(1, new Point2d(extents.MaxPoint.X, extents.MinPoint.Y), 0, 0, 0);
             outline.AddVertexAt(2, new Point2d(extents.MaxPoint.X, extents.MaxPoint.Y), 0, 0, 0);
             outline.AddVertexAt(3, new Point2d(extents.MinPoint.X, extents.MaxPoint.Y), 0, 0, 0);
             outline.Closed = true;
+            outline.TransformBy(transform);
             return outline;
         }
     }

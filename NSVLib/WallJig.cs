@@ -31,7 +31,7 @@ namespace NSVJigPolyline
         public Polyline Move()
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-            var pline = new Polyline { Closed = _closed };
+            var pline = new Polyline { Closed = _closed, Layer = Layer.ToString() };
             Point3d last = _start ?? Point3d.Origin;
             if (_start == null)
             {
@@ -49,6 +49,9 @@ namespace NSVJigPolyline
                 pline.AddVertexAt(pline.NumberOfVertices, new Point2d(last.X, last.Y), 0, 0, 0);
             }
         }
+
+        /// <summary>The layer the outline is drawn on.</summary>
+        protected virtual NSVLayers Layer => NSVLayers.NSVWall;
 
         /// <summary>Where the next vertex goes for a picked point.</summary>
         protected virtual Point3d Place(Point3d previous, Point3d picked) => picked;
@@ -71,6 +74,8 @@ namespace NSVJigPolyline
         private readonly Polyline _wall;
 
         public CreateAlignedSoffit(Unit unit, Polyline wall, bool closed) : base(unit, closed) => _wall = wall;
+
+        protected override NSVLayers Layer => NSVLayers.Defuser_Soffit;
 
         public new Polyline Move()
         {

@@ -60,7 +60,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowArbitraryInput { get; set; }
         public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
         {
-            var m = Regex.Match(messageAndKeywords, @"^(.*?)\[(.*)\]");
+            var m = Regex.Match(messageAndKeywords, @"^(.*?)\[(.*)\]", RegexOptions.Singleline);
             Message = m.Success ? m.Groups[1].Value : messageAndKeywords;
             var locals = m.Success ? m.Groups[2].Value.Split('/') : new string[0];
             var globals = globalKeywords.Split(' ');

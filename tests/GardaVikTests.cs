@@ -1,0 +1,28 @@
+using Xunit;
+
+public class GardaVikTests
+{
+    [Fact]
+    public void AlignedWallRunsEachSegmentAlongAnAxis()
+    {
+        var output = Host.Run("room.dwg.txt", "NWALL", "Metric", "6000,0", "9000,100", "9000,3000", "6000,3000", "", "LIST");
+        Assert.Contains("layer=NSVWall Closed=true Bulges=[d 0 0 0 0] Pts=[p2 (6000,0) (9000,0) (9000,3000) (6000,3000)]", output);
+    }
+
+    [Fact]
+    public void SoffitAcrossTheRoomKeepsTheSmallerSide()
+    {
+        var output = Host.Run("room.dwg.txt", "NSOFFIT", "", "B", "0,1500", "2000,1600", "2000,-100", "", "", "LIST");
+        Assert.Contains("layer=Defuser_Soffit Closed=false Bulges=[d 0 0 0] Pts=[p2 (0,1500) (2000,1500) (2000,0)] XData=[tv {1001:\"Layout App\"} {1000:\"smaller area\"}]", output);
+    }
+
+    [Fact]
+    public void ColumnsAreDrawnOrTakenFromOnePickedBlock()
+    {
+        var output = Host.Run("room.dwg.txt", "NCOLUMN", "", "Draw", "1300,3300", "1000,3000", "NCOLUMN", "", "Select", "10", "10/E", ">confirmButton", "No", "LIST");
+        Assert.Contains("layer=BRAVOTRA_COLUMN Bulges=[d 0 0 0 0] Pts=[p2 (1000,3000) (1300,3000) (1300,3300) (1000,3300)]", output);
+        Assert.Contains("layer=BRAVOTRA_COLUMN Bulges=[d 0 0 0 0] Pts=[p2 (2950,950) (3050,950) (3050,1050) (2950,1050)] Closed=true", output);
+        Assert.Contains("ConstantWidth=6 XData=[tv {1001:\"BeamRuleApp\"} {1000:\"type\"} {1000:\"COLUMN\"}]", output);
+        Assert.DoesNotContain("(950,950)", output);
+    }
+}
