@@ -15,6 +15,15 @@ public class InsertBlocksTests
     }
 
     [Fact]
+    public void EditedSpecReachesTheHeadsAlreadyPlaced()
+    {
+        var output = Host.Run("room.dwg.txt", "NSH", ">lstBoxAllCategories=DRY PENDENT", ">makeCombo=Acme", ">buttInsert", "100,100",
+            "NSH", ">lstBoxAllCategories=DRY PENDENT", ">EditButton", ">OK", ">makeCombo=Other", ">applyButton",
+            "NSH", ">lstBoxAllCategories=DRY PENDENT", ">makeCombo?");
+        Assert.Contains("makeCombo = Other", output);
+    }
+
+    [Fact]
     public void DeletingAnExtendedCoverageHeadTakesItOffTheLibrary()
     {
         var library = Path.Combine(System.AppContext.BaseDirectory, "SprinklerHeads.dwg");

@@ -63,21 +63,22 @@ namespace CadHost
         /// <summary>The next answer for a prompt; dialog lines ('>') are left to the dialog.</summary>
         static string NextAnswer() => Peek()?.TrimStart().StartsWith(">") == true ? null : Read();
 
-        static bool driving;
+        static readonly HashSet<System.Windows.Forms.Form> driving = new HashSet<System.Windows.Forms.Form>();
         /// <summary>
         /// Applies the '>' lines to the open forms, the newest first. A modal dialog with no line
         /// left for it is cancelled, like a user closing it; a modeless one is closed after a command.
+        /// A dialog opened by a line (a message box from a click) is driven in its own loop.
         /// </summary>
         static void DriveDialogs(bool modalLoop)
         {
-            if (driving) return;
-            driving = true;
-            try
+            var forms = System.Windows.Forms.Application.OpenForms;
+            while (forms.Count > 0)
             {
-                var forms = System.Windows.Forms.Application.OpenForms;
-                while (forms.Count > 0)
+                var form = forms[forms.Count - 1];
+                if (driving.Contains(form)) return;
+                driving.Add(form);
+                try
                 {
-                    var form = forms[forms.Count - 1];
                     if (modalLoop && !form.Modal) break;
                     var line = Peek()?.Trim();
                     if (line == null || !line.StartsWith(">"))
@@ -101,11 +102,11 @@ namespace CadHost
                         else typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
                     }
                     else Set(control, line.Substring(eq + 1).Trim());
-                    System.Windows.Forms.Application.DoEvents();
-                    if (modalLoop) break;
                 }
+                finally { driving.Remove(form); }
+                System.Windows.Forms.Application.DoEvents();
+                if (modalLoop) break;
             }
-            finally { driving = false; }
         }
 
         /// <summary>A control by its name, its text, or the text of the label just before it.</summary>
