@@ -24,14 +24,16 @@ public class InsertBlocksTests
     }
 
     [Fact]
-    public void DeletingAnExtendedCoverageHeadTakesItOffTheLibrary()
+    public void AddingAndDeletingExtendedCoverageHeadsChangeThatCategoryInTheLibrary()
     {
         var library = Path.Combine(System.AppContext.BaseDirectory, "SprinklerHeads.dwg");
         var saved = File.ReadAllText(library);
         try
         {
-            Host.Run("room.dwg.txt", "NSH", ">waterButton", ">removeButton", ">checkedlstbox_valves=PENDENT EC", ">deleteButton");
-            Assert.DoesNotContain("Keys=[s \"PENDENT EC\"]", File.ReadAllText(library));
+            Host.Run("room.dwg.txt", "NSH", ">waterButton", ">addButton", "F", "Sidewall", ">removeButton", ">checkedlstbox_valves=PENDENT EC", ">deleteButton");
+            var text = File.ReadAllText(library);
+            Assert.Contains("_name=\"ExtendedCoverage\" Keys=[s \"SPK\"]", text);
+            Assert.Contains("Data=[tv {1:\"Sidewall\"}] _name=\"SPK\"", text);
         }
         finally { File.WriteAllText(library, saved); }
     }
