@@ -78,7 +78,7 @@ namespace NSVLibUtils
 
     public static class RegionToPolyline
     {
-        /// <summary>The region's loops as closed polylines, each chained from the region's edges end to start.</summary>
+        /// <summary>The region's loops as polylines chained from its edges end to start; each ends on its start point again.</summary>
         public static List<Polyline> ToPolyline(this Region region)
         {
             var edges = new List<Curve>();
@@ -91,15 +91,17 @@ namespace NSVLibUtils
             var lines = edges.Where(e => !(e is Polyline)).ToList();
             while (lines.Count > 0)
             {
-                var loop = new Polyline { Closed = true };
+                var loop = new Polyline();
                 Curve edge = lines[0];
+                Point3d end = edge.StartPoint;
                 while (edge != null)
                 {
                     lines.Remove(edge);
                     loop.AddVertexAt(loop.NumberOfVertices, new Point2d(edge.StartPoint.X, edge.StartPoint.Y), 0, 0, 0);
-                    Point3d end = edge.EndPoint;
+                    end = edge.EndPoint;
                     edge = lines.FirstOrDefault(l => l.StartPoint.DistanceTo(end) < 1e-6);
                 }
+                loop.AddVertexAt(loop.NumberOfVertices, new Point2d(end.X, end.Y), 0, 0, 0);
                 loops.Add(loop);
             }
             return loops;

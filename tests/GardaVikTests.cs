@@ -25,4 +25,11 @@ public class GardaVikTests
         Assert.Contains("ConstantWidth=6 XData=[tv {1001:\"BeamRuleApp\"} {1000:\"type\"} {1000:\"COLUMN\"}]", output);
         Assert.DoesNotContain("(950,950)", output);
     }
+
+    [Fact]
+    public void BoxDrawnNearTheWallIsMarkedAgainstIt()
+    {
+        var output = Host.Run("room.dwg.txt", "NOBJECT", "", "", "2500,2000", ">typeComboBox=CABox", ">thicknessTextBox=2", ">drawButton", "4480,3500", "4980,3980", "S", "LIST");
+        Assert.Contains("layer=NSVConstCoveredArea Bulges=[d 0 0 0 0] Pts=[p2 (4500,3520) (5000,3520) (5000,4000) (4500,4000)] Closed=true LineWeight=60i Visible=false XData=[tv {1001:\"NSVXdata\"} {1000:\"type\"} {1000:\"CABox\"} {1000:\"ToCeiling\"} {1000:\"0\"} {1000:\"Thickness\"} {1000:\"50.8\"}]", output);
+    }
 }

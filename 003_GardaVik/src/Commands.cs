@@ -3,13 +3,14 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using GardaVik.Column;
+using GardaVik.Objects;
 using GardaVik.WallSoffit;
 using NSVLIBConstants.Enums;
 using System.Collections.Generic;
 
 namespace GardaVik
 {
-    /// <summary>Starts the wall, soffit and column definers on the active drawing; each first asks for the unit.</summary>
+    /// <summary>Starts the wall, soffit, column and object definers on the active drawing; each first asks for the unit.</summary>
     public class Commands
     {
         static Editor Ed => Application.DocumentManager.MdiActiveDocument.Editor;
@@ -55,6 +56,17 @@ namespace GardaVik
             options.Keywords.Default = "Draw";
             List<Polyline> columns = Ed.GetKeywords(options).StringResult == "Select" ? definer.SelectColumns() : definer.CreateColumn();
             if (columns != null && columns.Count > 0) ColumnFactory.CreateColumns(unit, columns.ToArray());
+        }
+
+        /// <summary>Clearance objects marked in the room around a picked point, or with no wall.</summary>
+        [CommandMethod("NOBJECT")]
+        public void Objects()
+        {
+            var definer = new ObjectsDefiner(AskUnit());
+            var options = new PromptKeywordOptions("\nObjects [Room/NoWall]", "Room NoWall") { AllowNone = true };
+            options.Keywords.Default = "Room";
+            if (Ed.GetKeywords(options).StringResult == "NoWall") definer.CreateObjectsWithoutWall();
+            else definer.CreateObjects();
         }
     }
 }

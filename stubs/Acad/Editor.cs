@@ -282,6 +282,8 @@ namespace Autodesk.AutoCAD.EditorInput
         protected abstract bool WorldDraw(Autodesk.AutoCAD.GraphicsInterface.WorldDraw draw);
     }
 
+    public class EditorUserInteraction : IDisposable { public void Dispose() { } }
+
     public class Editor
     {
         internal Editor(Document doc) { Document = doc; }
@@ -296,6 +298,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public void WriteMessage(string format, params object[] args) => HostIO.Output(string.Format(format, args));
         public void SetImpliedSelection(ObjectId[] ids) { }
         public PromptSelectionResult SelectImplied() => new PromptSelectionResult(PromptStatus.Error, null);
+        /// <summary>Lets a modal dialog prompt in the drawing; there is no window to hide here.</summary>
+        public EditorUserInteraction StartUserInteraction(IntPtr hwnd) => new EditorUserInteraction();
 
         /// <summary>Reads one answer; null when cancelled or the input has ended.</summary>
         private string Ask(string prompt)

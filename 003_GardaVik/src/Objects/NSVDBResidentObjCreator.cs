@@ -202,7 +202,7 @@ namespace GardaVik.Objects
             {
                 Point3d midPoint = obstaclePl.GetPoint3dAt(i);
 
-                foreach (var plSoffit in Structures.SoffitStructutes)
+                foreach (var plSoffit in Structures.SoffitStructutes ?? [])
                 {
                     if (midPoint.GetDistanceToPl(plSoffit) <= tolerance)
                     {
