@@ -1,6 +1,9 @@
 using System.Diagnostics;
 using System.IO;
 
+// One host at a time: hosts started together can find the X display refusing their connection.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Runs the README's start (the host on a drawing) with script lines and returns what it printed.</summary>
 static class Host
 {
