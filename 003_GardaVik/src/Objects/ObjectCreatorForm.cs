@@ -24,7 +24,6 @@ namespace GardaVik.Objects
         public ObjectCreatorForm(Unit unit, bool withWall)
         {
             _unit = unit;
-            InputData.Unit = unit;
             Text = "Object Creator";
             // Boxes and diffusers are snapped to the room's wall, so without one only circular
             // objects are offered.
