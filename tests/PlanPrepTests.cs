@@ -10,5 +10,8 @@ public class PlanPrepTests
         Assert.Contains("Center=(500,500,0)", output);
         Assert.Contains("Ellipse layer=0 Center=(800,800,0)", output);
         Assert.Contains("Position=(100,900,0)", output);
+        Assert.Contains("Polyline2d layer=0 Elevation=0 ", output);
+        Assert.Contains("Points=[p3 (0,3000,0) (500,3000,0) (1000,3000,0)]", output);
+        Assert.Contains("Normal=<0,0,-1>", output);
     }
 }

@@ -24,12 +24,12 @@ internal class Flattener
         {
             try
             {
-                // Levelling runs before the document fields are set, so on the very first call a
-                // failure inside ZAxisAllign reaches _doc while it is still null.
-                ZAxisAllign(entity);
+                // The document fields are set before levelling, so a failure inside ZAxisAllign can
+                // be written to the document's editor.
                 _doc = doc;
                 _db = doc.Database;
                 _ed = doc.Editor;
+                ZAxisAllign(entity);
 
                 if (entity == null)
                 {
@@ -81,10 +81,7 @@ internal class Flattener
 
                         break;
                     case Polyline2d poly2D:
-                        // This is the only case that negates the value before the shared step,
-                        // which negates it again, so the net move is upward by the elevation. For
-                        // example, elevation 5 gives zDouble -5, zValue 5, and a shift of +5.
-                        zDouble = -1 * poly2D.Elevation;
+                        zDouble = poly2D.Elevation;
 
                         break;
                     case RotatedDimension rotDim:
@@ -133,7 +130,7 @@ internal class Flattener
                         zDouble = xline.BasePoint.Z;
                         break;
                     case BlockReference blRef:
-                        // The rotation angle is the smaller of the angle to +Z and to -Z, so a
+                        // The rotation is toward +Z, or past it toward -Z when that is nearer, so a
                         // reference facing downward is tipped to the nearer level orientation. The
                         // pivot is the top corner of its extents, which changes where the
                         // reference ends up in X and Y.
@@ -142,8 +139,9 @@ internal class Flattener
                             Vector3d rotVector = blRef.Normal.CrossProduct(Vector3d.ZAxis);
 
                             Matrix3d rotationMatrix = Matrix3d.Rotation(
-                                Math.Min(blRef.Normal.GetAngleTo(Vector3d.ZAxis),
-                                    Math.PI - blRef.Normal.GetAngleTo(Vector3d.ZAxis)), rotVector,
+                                blRef.Normal.GetAngleTo(Vector3d.ZAxis) > Math.PI / 2
+                                    ? blRef.Normal.GetAngleTo(Vector3d.ZAxis) - Math.PI
+                                    : blRef.Normal.GetAngleTo(Vector3d.ZAxis), rotVector,
                                 blRef.GeometricExtents.MaxPoint);
 
                             blRef.TransformBy(rotationMatrix);
@@ -195,9 +193,7 @@ internal class Flattener
                         for (int i = 0; i < spline.NumControlPoints; i++)
                         {
                             Point3d controlPoint = spline.GetControlPointAt(i);
-                            // Only control points above zero are lowered; points below zero keep
-                            // their height.
-                            if (controlPoint.Z > 0)
+                            if (controlPoint.Z != 0)
                             {
                                 spline.SetControlPointAt(i, new Point3d(controlPoint.X, controlPoint.Y, 0));
                             }

@@ -289,7 +289,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var x = new Vector3d(Math.Cos(Rotation), Math.Sin(Rotation), 0).TransformBy(m);
             var f = m.ScaleFactor; var s = ScaleFactors;
-            Position = Position.TransformBy(m); Rotation = Math.Atan2(x.Y, x.X); ScaleFactors = new Scale3d(s.X * f, s.Y * f, s.Z * f);
+            Position = Position.TransformBy(m); Rotation = Math.Atan2(x.Y, x.X); Normal = Normal.TransformBy(m).GetNormal(); ScaleFactors = new Scale3d(s.X * f, s.Y * f, s.Z * f);
             foreach (ObjectId id in AttributeCollection) ((Entity)id.Db.Open(id, false)).TransformBy(m);
         }
         public override void Explode(DBObjectCollection result)

@@ -7,7 +7,7 @@
 // names its definition). Values: 1.5 (double), 3i (int), #1F (handle), true/false, "text",
 // (x,y) (x,y,z) points, <x,y,z> vector, s(x,y,z) scale, c:7 / c:BYLAYER / c:r,g,b colour,
 // t:255 transparency, {1000:"text"} typed value, and lists [tag item item ...] where tag is
-// p2, d, i, h, s, tv, lp2 (list of point lists) or ld (list of double lists).
+// p2, p3, d, i, h, s, tv, lp2 (list of point lists) or ld (list of double lists).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,7 +70,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         static readonly Dictionary<string, Type> ListTags = new Dictionary<string, Type>
         {
-            { "p2", typeof(List<Point2d>) }, { "d", typeof(List<double>) }, { "i", typeof(List<int>) }, { "h", typeof(List<long>) },
+            { "p2", typeof(List<Point2d>) }, { "p3", typeof(List<Point3d>) }, { "d", typeof(List<double>) }, { "i", typeof(List<int>) }, { "h", typeof(List<long>) },
             { "s", typeof(List<string>) }, { "tv", typeof(List<TypedValue>) }, { "lp2", typeof(List<List<Point2d>>) }, { "ld", typeof(List<List<double>>) },
         };
         static string Tag(Type t) => ListTags.FirstOrDefault(kv => kv.Value == t).Key;
