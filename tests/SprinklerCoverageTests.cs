@@ -26,7 +26,7 @@ public class SprinklerCoverageTests
     [Fact]
     public void ToggleAcaKeywordsReachTheirGroupsAndNtscFlipsLayoutHatches()
     {
-        var output = Host.Run("room.dwg.txt", Nac.Concat(new[] { "ToggleACA", "Bounding box", "ToggleACA", "Sprinkler share", "NTSC", "LIST", "NTSC", "LIST" }).ToArray());
+        var output = Host.Run("room.dwg.txt", Nac.Concat(new[] { "ToggleACA", "Bounding", "ToggleACA", "Sprinkler", "NTSC", "LIST", "NTSC", "LIST" }).ToArray());
         var lists = Regex.Split(output, "Command: LIST");
         Assert.All(Listed(lists[1], "BBox"), l => Assert.Contains("Visible=true", l));
         Assert.All(Listed(lists[1], "ActualArea"), l => Assert.Contains("Visible=true", l));

@@ -31,7 +31,12 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly List<Keyword> l = new List<Keyword>();
         public void Add(string globalName) => Add(globalName, globalName, globalName);
         public void Add(string globalName, string localName) => Add(globalName, localName, localName);
-        public void Add(string globalName, string localName, string displayName) => l.Add(new Keyword(globalName, localName, displayName));
+        public void Add(string globalName, string localName, string displayName)
+        {
+            // As in the host, a keyword's global and local names are one word.
+            if ((globalName + localName).Contains(" ")) throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "keyword name with a space: " + globalName);
+            l.Add(new Keyword(globalName, localName, displayName));
+        }
         public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) => Add(globalName, localName, displayName);
         public void Clear() => l.Clear();
         public int Count => l.Count;

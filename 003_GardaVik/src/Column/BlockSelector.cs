@@ -31,7 +31,7 @@ namespace GardaVik.Column
             PromptEntityOptions peo = new PromptEntityOptions($"\nSelect a {objectMessage} or:");
             if (enableshowForm)
             {
-                peo.Keywords.Add("Show form");
+                peo.Keywords.Add("Show", "Show", "Show form");
                 peo.AppendKeywordsToMessage = true;
                 peo.Keywords[0].Enabled = true;
             }

@@ -22,7 +22,7 @@ namespace GardaVik.Column
             PromptPointOptions ppo = new ("\nEnter first corner:");
             if (_enableShowForm)
             {
-				ppo.Keywords.Add("Show Form");
+				ppo.Keywords.Add("Show", "Show", "Show Form");
 				ppo.AppendKeywordsToMessage = true;
 				ppo.Keywords[0].Enabled = true;
 			}

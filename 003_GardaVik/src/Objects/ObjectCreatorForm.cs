@@ -58,7 +58,7 @@ namespace GardaVik.Objects
             if (type == ObjectType.Circular)
             {
                 PromptEntityOptions options = new("\nSelect a circular object or:");
-                options.Keywords.Add("Show form");
+                options.Keywords.Add("Show", "Show", "Show form");
                 options.AppendKeywordsToMessage = true;
                 options.SetRejectMessage("\nOnly circles accepted!");
                 options.AddAllowedClass(typeof(Circle), true);

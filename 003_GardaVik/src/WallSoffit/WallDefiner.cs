@@ -44,7 +44,7 @@ namespace GardaVik.WallSoffit
             Database db = _doc.Database;
             ZalriRex.Polyline defineingPl = new ZalriRex.Polyline();
             PromptPointOptions ppo = new PromptPointOptions("\nSetect wall first corner or use");
-            if (enableShowForm) ppo.Keywords.Add("Show form");
+            if (enableShowForm) ppo.Keywords.Add("Show", "Show", "Show form");
             ppo.Keywords.Add("Rectangle");
             ppo.AppendKeywordsToMessage = true;
             PromptPointResult ppr = _doc.Editor.GetPoint(ppo);

@@ -11,8 +11,9 @@ namespace Design_Assistant
     public static class FindWallsAndSoffit
     {
         /// <summary>
-        /// Returns the first wall polyline on the NSVWall layer whose region contains the picked
-        /// point; throws when none is found or the layer holds no polylines.
+        /// Returns a copy of the first wall polyline on the NSVWall layer whose region contains the
+        /// picked point, usable after the transaction ends; throws when none is found or the layer
+        /// holds no polylines.
         /// </summary>
         public static Polyline GetWallsAndSoffitbyClick(Point3d pickedPoint)
         {
@@ -36,7 +37,7 @@ namespace Design_Assistant
                     Polyline wall = tr.GetObject(id, OpenMode.ForRead) as Polyline;
 
                     if (Check.IsPointInside(NSVLibUtils.Welmebex.Utilities.ToRegion(wall), pickedPoint))
-                        return wall;
+                        return wall.Clone() as Polyline;
                 }
                 tr.Commit();
             }

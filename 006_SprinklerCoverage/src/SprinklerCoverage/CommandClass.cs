@@ -152,9 +152,9 @@ namespace SprinklerCoverage
 
             //for getting input
             PromptKeywordOptions pko = new PromptKeywordOptions("\nToggle what?");
-            pko.Keywords.Add("Bounding box");
-            pko.Keywords.Add("Sprinkler share");
-            pko.Keywords.Add("Covered area");
+            pko.Keywords.Add("Bounding", "Bounding", "Bounding box");
+            pko.Keywords.Add("Sprinkler", "Sprinkler", "Sprinkler share");
+            pko.Keywords.Add("Covered", "Covered", "Covered area");
             pko.Keywords.Add("Info");
             PromptResult pr = ed.GetKeywords(pko);
             if (pr.Status != PromptStatus.OK) return;

@@ -99,8 +99,9 @@ namespace SprinklerCoverage
                                         {
                                             // Each region is cloned before the union so the
                                             // wrapper never holds the temporary region built from
-                                            // the boundary curves.
+                                            // the boundary curves, which is disposed after it.
                                             hatchesToAdd.BooleanOperation(BooleanOperationType.BoolUnite, new ZalriRex.Region(region.Clone() as Autodesk.AutoCAD.DatabaseServices.Region));
+                                            region.Dispose();
                                         }
 
                                         // The boundary curves are temporary objects outside the

@@ -147,7 +147,8 @@ namespace SprinklerCoverage
                 else
                 {
                     // Dynamic block references point to anonymous records, so the name comes from
-                    // the dynamic definition to match every variant.
+                    // the dynamic definition, and anonymous inserts are selected too to match every
+                    // variant.
                     ObjectId dynBlkTableRecId = sprinklerBlkref.DynamicBlockTableRecord;
                     blockName = ((BlockTableRecord)dynBlkTableRecId.GetObject(OpenMode.ForRead)).Name;
                 }
@@ -159,7 +160,7 @@ namespace SprinklerCoverage
                     new[]
                     {
                       new TypedValue((int)DxfCode.Start, "INSERT"),
-                      new TypedValue((int)DxfCode.BlockName, blockName)
+                      new TypedValue((int)DxfCode.BlockName, sprinklerBlkref.IsDynamicBlock ? blockName + ",`*U*" : blockName)
                     });
 
                 //convert the polyline points to a collection
@@ -182,9 +183,13 @@ namespace SprinklerCoverage
 
                 //need to alert if z value is not 0
                 bool isZvalueAlerted = false;
+                ObjectIdCollection sprinklerIds = new ObjectIdCollection();
                 foreach (ObjectId sprinklerId in res.Value.GetObjectIds())
                 {
                     BlockReference blkref = tr.GetObject(sprinklerId, OpenMode.ForRead) as BlockReference;
+                    // Anonymous variants of other dynamic blocks are passed over.
+                    if (((BlockTableRecord)tr.GetObject(blkref.DynamicBlockTableRecord, OpenMode.ForRead)).Name != blockName) continue;
+                    sprinklerIds.Add(sprinklerId);
 
                     //check sprinkler z value
                     if (blkref.Position.Z != 0)
@@ -201,16 +206,15 @@ namespace SprinklerCoverage
                         }
 
                         //set z to 0
-                        tr.GetObject(sprinklerId, OpenMode.ForWrite);
-                        // Writing Position needs write access; the write upgrade above is done
-                        // through the same transaction.
+                        blkref.UpgradeOpen();
+                        // Writing Position needs write access, which the upgrade above gives.
                         blkref.Position = new Point3d(blkref.Position.X, blkref.Position.Y, 0);
                     }
 
                 }
                 // Committing keeps the Z changes even though the caller's transaction is separate.
                 tr.Commit();
-                return new ObjectIdCollection(res.Value.GetObjectIds());
+                return sprinklerIds.Count > 0 ? sprinklerIds : null;
 
 
             }

@@ -59,9 +59,9 @@ namespace Design_Assistant.Sprinkler
         protected void FindUncoverdRegion()
         {
             UncoveredArea = null;
-            ZalriRex.Region region = new ZalriRex.Region();
-            // With nothing previously covered the subtraction is skipped and the fresh region is
-            // kept unchanged.
+            ZalriRex.Region region = new ZalriRex.Region(CoveredArea.Clone() as Region);
+            // With nothing previously covered the subtraction is skipped and the whole covered
+            // area stays uncovered so far.
             if (PreviouslyCovered != null)
                 region.BooleanOperation(BooleanOperationType.BoolSubtract, new ZalriRex.Region(PreviouslyCovered.Clone() as Region));
             UncoveredArea = region;
@@ -87,13 +87,13 @@ namespace Design_Assistant.Sprinkler
 
                     #region if find any previous coloring area save it
 
-                    // Each hatch intersects the same thisWall, so after a miss the region has
-                    // shrunk to empty and later hatches cannot yield a positive area.
+                    // Each hatch intersects a fresh region of this wall, so a miss does not
+                    // empty it for the hatches after it.
                     if (res.Value.Count > 0)
                     {
-                        ZalriRex.Region thisWall = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(WallPolyline));
                         foreach (var id in res.Value.GetObjectIds())
                         {
+                            ZalriRex.Region thisWall = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(WallPolyline));
                             ZalriRex.Hatch hatch = new ZalriRex.Hatch(tr.GetObject(id, OpenMode.ForRead) as Hatch);
 
                             if (hatch != null)
