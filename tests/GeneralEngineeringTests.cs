@@ -6,9 +6,18 @@ public class GeneralEngineeringTests
     public void NlomCountsPickedBlocksInTheAreaIntoATable()
     {
         var output = Host.Run("room.dwg.txt", "NLOM", "-100,-100", "6000,5000", "F", "", "100", "6000,4000", "LIST");
-        Assert.Contains("\"\\\\H 100 SPK\" \" 2\"]", output);
+        Assert.Contains("\"\\\\H100; SPK\" \" 2\"]", output);
         Assert.Contains("Position=(6000,4000,0)", output);
         Assert.Contains("Table layer=LOM", output);
+    }
+
+    [Fact]
+    public void NlomGivesTheAttributesOfAPickedBlockColumnsOfTheirOwn()
+    {
+        var output = Host.Run("room.dwg.txt", "NSH", ">lstBoxAllCategories=PENDENT EC", ">buttInsert", "2500,2000",
+            "NLOM", "-100,-100", "6000,5000", "F", "1A", "", "100", "6000,4000", "LIST");
+        Assert.Contains("Table layer=LOM NumRows=4i NumColumns=9i", output);
+        Assert.Contains("\"\\\\H100; PENDENT EC\" \" 1\" \"\\\\H100;\"", output);
     }
 
     [Fact]

@@ -12,6 +12,8 @@ public class CustomBorderTextBox : TextBox
     private const int WM_NCPAINT = 0x85;
     [DllImport("user32.dll")]
     static extern IntPtr GetWindowDC(IntPtr hWnd);
+    [DllImport("user32.dll")]
+    static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
     protected override void WndProc(ref Message m)
     {
         // The base handler runs first so the default frame is already drawn and this outline lands
@@ -20,11 +22,15 @@ public class CustomBorderTextBox : TextBox
 
         if (m.Msg == WM_NCPAINT)
         {
-            using (Graphics g = Graphics.FromHdc(GetWindowDC(this.Handle)))
+            IntPtr hdc = GetWindowDC(this.Handle);
+            using (Graphics g = Graphics.FromHdc(hdc))
             {
                 Color borderColor = Color.SteelBlue;
-                g.DrawRectangle(new Pen(borderColor), 0, 0, Width - 1, Height - 1);
+                using (Pen pen = new Pen(borderColor))
+                    g.DrawRectangle(pen, 0, 0, Width - 1, Height - 1);
             }
+            // The window's device context is given back once the frame is drawn.
+            ReleaseDC(this.Handle, hdc);
         }
     }
 

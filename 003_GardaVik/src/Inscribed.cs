@@ -31,9 +31,7 @@ namespace GardaVik
             Line ltemp = new Line(EndPoint, StartPoint);
             // Unit vector pointing from the soffit's first vertex toward its last.
             Vector3d tempvector = -1 * FindDirectionVector(ltemp);
-            // From here EndPoint no longer holds the last vertex; it becomes the first vertex
-            // moved one unit toward the last.
-            EndPoint = StartPoint;
+            // From here EndPoint is the last vertex moved one unit on, away from the first.
             EndPoint = EndPoint.Add(tempvector);
             // A perpendicular to the first-to-last chord; the inside test below picks which side
             // it points to.

@@ -198,7 +198,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual double StartParam => 0;
         public virtual double EndParam => Segs().Count;
         internal virtual double ToParam(int seg, double t) => seg + t;
-        internal virtual (int seg, double t) FromParam(double u) { var n = Segs().Count; var i = Math.Min(n - 1, Math.Max(0, (int)Math.Floor(u))); return (i, u - i); }
+        internal virtual (int seg, double t) FromParam(double u)
+        {
+            var n = Segs().Count;
+            if (u < -1e-9 || u > n + 1e-9) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput, "parameter out of range");
+            var i = Math.Min(n - 1, Math.Max(0, (int)Math.Floor(u))); return (i, u - i);
+        }
         internal override IEnumerable<Point3d> ExtentPoints() => Geo.ExtentPoints(Segs(), Z);
         public Point3d GetClosestPointTo(Point3d p, bool extend) { var r = Locate(p, extend && this is Line); return new Point3d(r.p.X, r.p.Y, Z); }
         public Point3d GetClosestPointTo(Point3d p, Vector3d dir, bool extend) => GetClosestPointTo(p, extend);

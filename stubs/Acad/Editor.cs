@@ -80,7 +80,8 @@ namespace Autodesk.AutoCAD.EditorInput
         internal string RejectMessage = "\nInvalid object.";
         internal readonly List<(Type type, bool exact)> Allowed = new List<(Type, bool)>();
         public void SetRejectMessage(string m) => RejectMessage = m;
-        public void AddAllowedClass(Type type, bool exactMatch) => Allowed.Add((type, exactMatch));
+        // A managed subclass stands for the host class it derives from.
+        public void AddAllowedClass(Type type, bool exactMatch) => Allowed.Add((Autodesk.AutoCAD.Runtime.RXObject.NativeType(type), exactMatch));
         public void RemoveAllowedClass(Type type) => Allowed.RemoveAll(a => a.type == type);
         public bool AllowObjectOnLockedLayer { get; set; }
     }

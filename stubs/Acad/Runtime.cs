@@ -97,6 +97,11 @@ namespace Autodesk.AutoCAD.Runtime
         public string Name => "AcDb" + Type.Name;
         public string DxfName => DatabaseServices.DxfNames.Of(Type);
         public bool IsDerivedFrom(RXClass other) => other.Type.IsAssignableFrom(Type);
+        // As in the host, two wrappers of one class compare equal.
+        public static bool operator ==(RXClass a, RXClass b) => a?.Type == b?.Type;
+        public static bool operator !=(RXClass a, RXClass b) => !(a == b);
+        public override bool Equals(object o) => o is RXClass c && c == this;
+        public override int GetHashCode() => Type.GetHashCode();
     }
 
     public class RXObject : DisposableWrapper

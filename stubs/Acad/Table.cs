@@ -31,6 +31,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public CellRange Cells => new CellRange(this);
         public RowsCollection Rows => new RowsCollection(this);
         public ColumnsCollection Columns => new ColumnsCollection(this);
+        public void InsertColumns(int column, double width, int count)
+        {
+            for (int r = RowCount - 1; r >= 0; r--)
+            {
+                Texts.InsertRange(r * ColumnCount + column, Enumerable.Repeat("", count));
+                BlockIds.InsertRange(r * ColumnCount + column, Enumerable.Repeat(0L, count));
+            }
+            Widths.InsertRange(column, Enumerable.Repeat(width, count));
+            S("NumColumns", ColumnCount + count);
+        }
         public void SetBlockTableRecordId(int row, int column, ObjectId blockId, bool autoFit) => BlockIds[row * ColumnCount + column] = blockId.H;
         internal override IEnumerable<Point3d> ExtentPoints()
         {
@@ -65,13 +75,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         readonly Table t;
         internal ColumnsCollection(Table table) { t = table; }
         public Column this[int i] => new Column(t, i);
+        public int Count => t.ColumnCount;
     }
     /// <summary>A cell, or with no index all cells; alignment and height apply to the text only and are not kept.</summary>
     public class CellRange
     {
         readonly Table t; readonly int k = -1;
         internal CellRange(Table table, int index = -1) { t = table; k = index; }
-        public CellRange this[int row, int column] => new CellRange(t, row * t.ColumnCount + column);
+        public CellRange this[int row, int column] => row < t.RowCount && column < t.ColumnCount ? new CellRange(t, row * t.ColumnCount + column)
+            : throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.InvalidInput, "cell out of range");
         public string TextString { get => t.Texts[k]; set => t.Texts[k] = value; }
         public double TextHeight { get; set; }
         public CellAlignment Alignment { get; set; }

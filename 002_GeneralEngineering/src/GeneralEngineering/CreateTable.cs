@@ -99,7 +99,7 @@ namespace GeneralEngineering
                 objText.Height = txtHeight;
                 // The inline height code makes the rendered size match txtHeight, so the measured
                 // width matches the table cell.
-                objText.Contents = "\\H " + txtHeight.ToString() + " " + name;
+                objText.Contents = "\\H" + txtHeight.ToString() + ";" + name;
 
                 //Open the Block table for read
                 var bt = (BlockTable)trans.GetObject(this._db.BlockTableId, OpenMode.ForRead);
@@ -174,6 +174,7 @@ namespace GeneralEngineering
 
 
                     ((BlockTableRecord)tr.GetObject(_db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(TblObj);
+                    tr.AddNewlyCreatedDBObject(TblObj, true);
 
                     tr.Commit();
                 }
@@ -181,8 +182,8 @@ namespace GeneralEngineering
             }
         }
         /// <summary>
-        /// Writes attribute definition text into columns from index 3 onward. The table has only
-        /// three columns, so this succeeds only for blocks with no attribute definitions.
+        /// Writes attribute definition text into columns from index 3 onward, one row per block,
+        /// adding columns past the three fixed ones as the attributes need them.
         /// </summary>
         private void InsertBlockAttributesIntoTable(Table table, Dictionary<string, string> blkNameWithCount, double txtHeight, BlockTable bt)
         {
@@ -207,13 +208,15 @@ namespace GeneralEngineering
                                 var attrdef = (AttributeDefinition)trans.GetObject(attrId, OpenMode.ForRead);
                                 var ntdbtxt = (attrdef.Tag);
 
-                                table.Cells[row, col].TextString = "\\H " + txtHeight + " " + attrdef.TextString;
-                                table.Columns[row].Width = CalculateMtextWidth(attrdef.TextString, txtHeight).Width * 1.5;
-                                table.Cells[1, row].TextHeight = txtHeight;
+                                if (col >= table.Columns.Count) table.InsertColumns(col, 1.0, 1);
+                                table.Cells[row, col].TextString = "\\H" + txtHeight + ";" + attrdef.TextString;
+                                table.Columns[col].Width = CalculateMtextWidth(attrdef.TextString, txtHeight).Width * 1.5;
+                                table.Cells[1, col].TextHeight = txtHeight;
                                 col++;
                             }
                         }
                     }
+                    row++;
                 }
                 trans.Commit();
             }
@@ -299,7 +302,7 @@ namespace GeneralEngineering
             {
                 var txt = " " + blkname.ToString();
                 var sizeF = CalculateMtextWidth(txt, txtHeight);
-                table.Cells[row, 1].TextString = "\\H " + txtHeight.ToString() + txt;
+                table.Cells[row, 1].TextString = "\\H" + txtHeight.ToString() + ";" + txt;
                 table.Cells[row, 1].Alignment = CellAlignment.MiddleCenter;
                 if (sizeF.Width > maxWidth)
                     maxWidth = sizeF.Width;
@@ -317,10 +320,10 @@ namespace GeneralEngineering
         private void InsertHeaders(Table table, double txtHeight, List<string> colTitles)
         {
             // The title goes in the first row; its cells are not merged here.
-            table.Cells[0, 0].TextString = "\\H " + txtHeight.ToString() + "List of Materials";
+            table.Cells[0, 0].TextString = "\\H" + txtHeight.ToString() + ";List of Materials";
             for (int i = 0; i < colTitles.Count; i++)
             {
-                table.Cells[1, i].TextString = "\\H" + txtHeight + colTitles[i];
+                table.Cells[1, i].TextString = "\\H" + txtHeight + ";" + colTitles[i];
                 table.Columns[i].Width = CalculateMtextWidth(colTitles[i], txtHeight).Width * 1.5;
                 table.Cells[1, i].TextHeight = txtHeight;
                 table.Cells[1, i].Alignment = CellAlignment.MiddleCenter;
@@ -338,8 +341,8 @@ namespace GeneralEngineering
                 var layerTbl = (Autodesk.AutoCAD.DatabaseServices.LayerTable)trans.GetObject(this._db.LayerTableId, OpenMode.ForWrite);
 
                 layerTableRecLOM.Name = "LOM";
-                // An existing LOM layer is reused as is, and the unsaved new record is simply
-                // discarded.
+                // An existing LOM layer is reused as is, and the unsaved new record is disposed
+                // once its name is read.
                 if (layerTbl.Has(layerTableRecLOM.Name) == false)
                 {
                     layerTbl.Add(layerTableRecLOM);
@@ -351,7 +354,9 @@ namespace GeneralEngineering
 
             }
 
-            return layerTableRecLOM.Name;
+            string layerName = layerTableRecLOM.Name;
+            if (layerTableRecLOM.Database == null) layerTableRecLOM.Dispose();
+            return layerName;
         }
     }
 }

@@ -62,11 +62,12 @@ namespace GeneralEngineering
 
         private ObjectIdCollection CreateBlkObjIDCollection(Point3dCollection windowPoint)
         {
+            ObjectIdCollection objectIds = new ObjectIdCollection();
             try
             {
-                ObjectIdCollection objectIds = new ObjectIdCollection();
                 // Enter ends the loop through the empty-set path. Esc, a failed read or a failed
-                // window selection returns null. Both paths show every collected block again.
+                // window selection returns null. Both paths, and an error, show every collected
+                // block again.
                 while (true)
                 {
                     SelectionSet selectionSet = CreateSelectionSet(windowPoint);
@@ -92,6 +93,7 @@ namespace GeneralEngineering
             }
             catch (System.Exception)
             {
+                Show(objectIds, true);
                 throw;
             }
         }

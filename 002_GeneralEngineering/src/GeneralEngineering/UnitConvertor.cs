@@ -133,6 +133,10 @@ namespace GeneralEngineering
                 double.TryParse(target1TextBox.Text, out double ft);
                 double.TryParse(target2TextBox.Text, out double inch);
                 target = (ft * 12 + inch).ToString();
+                if (target1TextBox.Text == "" && target2TextBox.Text == "")
+                {
+                    target = "";
+                }
             }
             else
             {

@@ -50,11 +50,11 @@ namespace GeneralEngineering
                                     // divided by 12 using integer division.
                                     int feet226 = (int)a226s / 12;
                                     double inches313 = a226s - (feet226 * 12);
+                                    // A remainder that rounds to 12 inches carries into the feet;
+                                    // for example, 71.6 in shows as 6 ft 0 in.
+                                    if (Math.Round(inches313, MidpointRounding.AwayFromZero) == 12) { feet226++; inches313 = 0; }
 
                                     result = feet226.ToString();
-                                    // Rounding the remainder away from zero can produce 12 inches;
-                                    // for example, 11.6 in shows as 12 without carrying into the
-                                    // feet.
                                     result2 = Math.Round(inches313, MidpointRounding.AwayFromZero).ToString();
                                     break;
                                 case "in":
@@ -72,7 +72,7 @@ namespace GeneralEngineering
                                     result = number.ToString();
                                     break;
                                 case "ft":
-                                    result = (Math.Round(number * 0.00328, 2)).ToString();
+                                    result = (Math.Round(number * 0.00328084, 2)).ToString();
                                     break;
                                 case "ft-in":
                                     // For example, 1000 mm gives 39.37 in, which is 3 ft with 3.37
@@ -80,6 +80,7 @@ namespace GeneralEngineering
                                     var a226d = Math.Round(number * 0.03937, 2);
                                     int feet226d = (int)a226d / 12;
                                     double inches313d = a226d - (feet226d * 12);
+                                    if (Math.Round(inches313d, MidpointRounding.AwayFromZero) == 12) { feet226d++; inches313d = 0; }
 
                                     result = feet226d.ToString();
                                     result2 = Math.Round(inches313d, MidpointRounding.AwayFromZero).ToString();
@@ -107,6 +108,7 @@ namespace GeneralEngineering
                                     var a226f = Math.Round(number, 2);
                                     int feet226f = (int)a226f;
                                     double inches313f = a226f * 12 - (feet226f * 12);
+                                    if (Math.Round(inches313f, MidpointRounding.AwayFromZero) == 12) { feet226f++; inches313f = 0; }
 
                                     result = feet226f.ToString();
                                     result2 = Math.Round(inches313f, MidpointRounding.AwayFromZero).ToString();
@@ -136,6 +138,7 @@ namespace GeneralEngineering
                                     // For example, 30 in gives 2 ft with 6 in remaining.
                                     int feet = (int)Math.Round(number, 2) / 12;
                                     double inches = number - (feet * 12);
+                                    if (Math.Round(inches, MidpointRounding.AwayFromZero) == 12) { feet++; inches = 0; }
 
                                     result = feet.ToString();
                                     result2 = Math.Round(inches, MidpointRounding.AwayFromZero).ToString();
@@ -257,7 +260,7 @@ namespace GeneralEngineering
                                     result = number.ToString();
                                     break;
                                 case "ft":
-                                    result = (Math.Round(number * 0.00328, 2)).ToString();
+                                    result = (Math.Round(number * 0.00328084, 2)).ToString();
                                     break;
                                 case "ft-in":
                                     var a226d = Math.Round(number * 0.03937, 2);

@@ -8,6 +8,7 @@ using AcSweeper.Core;
 using ZalriRex;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Resources;
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 namespace GardaVik.Column
@@ -107,7 +108,7 @@ namespace GardaVik.Column
                         // nested ones included, and the single reference found above is ignored.
                         if (BlockSelector.SelectSimilarColumns(ed))
                         {
-                            polyLines = BlockSelector.SelectSimilarBlockColumns(selectForm.SelectedBlockName);
+                            polyLines = BlockSelector.SelectSimilarBlockColumns(selectForm.SelectedBlockName) ?? polyLines;
                         }
                         else
                         {
@@ -240,13 +241,13 @@ namespace GardaVik.Column
             ObjectIdCollection idsWithinPolyline = new ObjectIdCollection(ed.SelectAll(selectionFilter).Value.GetObjectIds());
 
             List<ZalriRex.Polyline> similarColumns = new List<ZalriRex.Polyline>();
-            foreach (ObjectId oid in idsWithinPolyline)
+            foreach (ObjectId oid in idsWithinPolyline.Cast<ObjectId>().ToArray())
             {
                 ZalriRex.Polyline curPoly = new ZalriRex.Polyline(tr.GetObject(oid, OpenMode.ForRead) as Polyline);
                 if (!BlockSelector.IsColumnSimilar(curPoly, selectedPolyline))
                 {
-                    // Removing from this collection while looping over it leaves the returned list
-                    // unaffected, since that list is built separately.
+                    // The loop walks a copy, so removing from this collection skips no candidate;
+                    // the returned list is built separately.
                     idsWithinPolyline.Remove(oid);
                     continue;
                 }
@@ -256,15 +257,16 @@ namespace GardaVik.Column
         }
         private static bool IsColumnSimilar(ZalriRex.Polyline selectedPolyline, ZalriRex.Polyline samplePolyline)
         {
-            // Similarity uses exact floating point equality of total length and of each segment
-            // length in order, so a copy whose start vertex or direction differs is not a match.
-            if (selectedPolyline.NumberOfVertices == samplePolyline.NumberOfVertices && selectedPolyline.Length == samplePolyline.Length)
+            // Similarity compares the total length and each segment length in order, within the
+            // global point tolerance, so a copy whose start vertex or direction differs is not a
+            // match.
+            if (selectedPolyline.NumberOfVertices == samplePolyline.NumberOfVertices && Math.Abs(selectedPolyline.Length - samplePolyline.Length) <= Tolerance.Global.EqualPoint)
             {
-                // Goes up to the vertex count, so on a closed polyline the closing segment is
-                // compared too.
-                for (int j = 0; j < samplePolyline.NumberOfVertices; j++)
+                // Goes up to the last segment, so when both are closed the closing segment is
+                // compared too; lengths along the curve also hold for arc segments.
+                for (int j = 0; j < samplePolyline.NumberOfVertices - (selectedPolyline.Closed && samplePolyline.Closed ? 0 : 1); j++)
                 {
-                    if (selectedPolyline.GetLineSegmentAt(j).Length != samplePolyline.GetLineSegmentAt(j).Length)
+                    if (Math.Abs((selectedPolyline.GetDistanceAtParameter(j + 1) - selectedPolyline.GetDistanceAtParameter(j)) - (samplePolyline.GetDistanceAtParameter(j + 1) - samplePolyline.GetDistanceAtParameter(j))) > Tolerance.Global.EqualPoint)
                     {
                         return false;
                     }
@@ -306,9 +308,9 @@ namespace GardaVik.Column
                 {
                     foreach (ObjectId id in res.Value.GetObjectIds())
                     {
-                        // Opened for write though only read; the outline comes from the whole
-                        // reference's extents in world coordinates.
-                        BlockReference blockReference = (BlockReference)tr.GetObject(id, OpenMode.ForWrite);
+                        // Opened for read only; the outline comes from the whole reference's
+                        // extents in world coordinates.
+                        BlockReference blockReference = (BlockReference)tr.GetObject(id, OpenMode.ForRead);
                         // A top level match is not searched further; other references are scanned
                         // for nested inserts of the block.
                         if (blockReference.TrueName() == blkName)
@@ -344,9 +346,8 @@ namespace GardaVik.Column
                     BlockReference br;
                     if ((br = obj as BlockReference) != null)
                     {
-                        // Nested matches compare Name, whereas top level ones compare the true
-                        // name.
-                        if (br.Name == blkName)
+                        // Nested matches compare the true name, as top level ones do.
+                        if (br.TrueName() == blkName)
                         {
                             bravotraPolylines.Add(StandardColumnCreator(br));
                             continue;
@@ -355,6 +356,8 @@ namespace GardaVik.Column
                         bravotraPolylines.AddRange(NestedBoundingBox(br, blkName, tr));
                     }
                 }
+                // The exploded copies are not freed with the collection.
+                foreach (DBObject obj in ents) obj.Dispose();
             }
             return bravotraPolylines;
         }

@@ -16,6 +16,9 @@ namespace GardaVik.Objects
         [DllImport("user32.dll")]
         private static extern IntPtr GetWindowDC(IntPtr hWnd);
 
+        [DllImport("user32.dll")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
         protected override void WndProc(ref Message m)
         {
             // Default painting runs first so the frame is drawn on top of the native border rather
@@ -23,9 +26,15 @@ namespace GardaVik.Objects
             base.WndProc(ref m);
             if (m.Msg == WM_NCPAINT)
             {
-                using Graphics graphics = Graphics.FromHdc(GetWindowDC(Handle));
-                Color borderColor = Color.SteelBlue;
-                graphics.DrawRectangle(new Pen(borderColor), 0, 0, Width - 1, Height - 1);
+                IntPtr hdc = GetWindowDC(Handle);
+                using (Graphics graphics = Graphics.FromHdc(hdc))
+                {
+                    Color borderColor = Color.SteelBlue;
+                    using Pen pen = new(borderColor);
+                    graphics.DrawRectangle(pen, 0, 0, Width - 1, Height - 1);
+                }
+                // The window's device context is given back once the frame is drawn.
+                _ = ReleaseDC(Handle, hdc);
             }
         }
     }

@@ -76,7 +76,7 @@ namespace GardaVik.Objects
                 {
                     if (entity.Database == null)
                     {
-                        return;
+                        break;
                     }
                     (transaction.GetObject(entity.ObjectId, OpenMode.ForWrite) as Entity).Visible = visible;
                 }

@@ -33,14 +33,14 @@ namespace GardaVik.Objects
         public void Populate()
         {
             var db = Application.DocumentManager.MdiActiveDocument.Database;
-            var allEnts = GetAllEntities();
-
             NSVObjectsInternal = [];
 
             // With no wall defined, the list stays empty.
             if (Structures.Wall == null) return;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
+                // The marks are opened in this transaction, so they stay open while they are read.
+                var allEnts = GetAllEntities();
                 foreach (var ent in allEnts)
                 {
 
@@ -56,7 +56,7 @@ namespace GardaVik.Objects
                     Autodesk.AutoCAD.Geometry.Point3d centerPoint;
                     if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline)
                     {
-                        var pl = ent as ZalriRex.Polyline;
+                        var pl = ent as Autodesk.AutoCAD.DatabaseServices.Polyline;
                         centerPoint = pl!.Centroid();
                         // Marks whose centre lies outside the wall are skipped, and never reach
                         // the zone.
@@ -109,7 +109,7 @@ namespace GardaVik.Objects
 
 
 
-            using Transaction tr = db.TransactionManager.StartTransaction();
+            Transaction tr = db.TransactionManager.TopTransaction;
             foreach (ObjectId item in res.Value.GetObjectIds())
             {
                 if (tr.GetObject(item, OpenMode.ForWrite) is not Entity entToBeDeleted)

@@ -29,6 +29,7 @@ namespace GardaVik.Objects
         public ObjectsDefiner(Unit unit, Polyline wall, List<Polyline> soffitStructures)
         {
             InputData.Unit = unit;
+            _unit = unit;
             Structures.Wall = new ZalriRex.Polyline(wall);
             Structures.SoffitStructutes = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item));
             _wallSet = true;

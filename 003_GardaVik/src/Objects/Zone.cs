@@ -74,7 +74,7 @@ namespace GardaVik.Objects
         public Zone(Unit unit, ObjectType type, Entity entity, StandardEdition standardEdition, StandardName standardName, Polyline wallPl, List<Polyline> soffitStructures)
         {
             // Clones keep the shared Structures from holding references to the caller's entities.
-            Structures.Wall = new ZalriRex.Polyline(wallPl.Clone() as Polyline);
+            Structures.Wall = wallPl == null ? null : new ZalriRex.Polyline(wallPl.Clone() as Polyline);
             Structures.SoffitStructutes = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item.Clone() as Polyline));
 
             InputData.Unit = unit;

@@ -29,6 +29,7 @@ namespace GardaVik.WallSoffit
             _doc = doc;            
             _db = _doc.Database;
             _soffitFace = soffitPolyline;
+            _soffiPl = null;
             _wallPl = wallPL;
             FindWallSegment();            
         }
@@ -53,8 +54,10 @@ namespace GardaVik.WallSoffit
             var endPoint = _wallPl.GetClosestPointTo(_soffitFace.EndPoint, false);
             // The end parameter is pulled back by 0.01 so it differs from the start parameter and
             // stays below the wall's last parameter; on an open wall this keeps the end vertex
-            // from being taken twice by the Math.Floor loops.
+            // from being taken twice by the Math.Floor loops. An end on the closed wall's first
+            // vertex is pulled back from its last parameter instead.
             var endParam = _wallPl.GetParameterAtPoint(endPoint)-0.01;                
+            if (endParam < 0) endParam += _wallPl.EndParam;
 
             ZalriRex.Polyline wallSegment1 = new ZalriRex.Polyline();
             ZalriRex.Polyline wallSegment2 = new ZalriRex.Polyline();
@@ -147,9 +150,9 @@ namespace GardaVik.WallSoffit
                             _completePolyline = completePolylineToReverse;                        
                     }
                 }
-                // This also runs after a rejection, when _completePolyline is null; the catch
-                // below then turns the result into the generic error.
-                _region = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(_completePolyline));
+                // After a rejection _completePolyline is null and no region is built.
+                if (_completePolyline != null)
+                    _region = new ZalriRex.Region(NSVLibUtils.Welmebex.Utilities.ToRegion(_completePolyline));
 
             }
             catch (Exception)

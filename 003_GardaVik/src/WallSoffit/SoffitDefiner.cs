@@ -48,6 +48,8 @@ namespace GardaVik.WallSoffit
         }
         public Polyline DefineAlignedSoffit()
         {
+            // An open wall was refused when the definer was made.
+            if (_wallPl == null) return null;
 
             var result = new ZalriRex.Polyline(new CreateAlignedSoffit(_unit, _wallPl, false).Move());
             if (!IsValidSoffit(result))

@@ -61,7 +61,8 @@ namespace GardaVik.WallSoffit
                     ObjectsUtils.DrawObjects(db, new ZalriRex.Polyline(defineingPl.Clone() as Polyline));
 
                 }
-                catch (Exception ex)
+                // A cancelled jig keeps its own exception.
+                catch (Exception ex) when (ex is not OperationCanceledException)
                 {
                     throw new Exception("Error occured " + ex.Message);
                 }
@@ -71,6 +72,7 @@ namespace GardaVik.WallSoffit
                 if (ppr.StringResult == "Rectangle")
                 {
                     var firstInterPoint = _doc.Editor.GetPoint(ppo);
+                    if (firstInterPoint.Status != PromptStatus.OK) return null;
                     PromptCornerOptions pco = new PromptCornerOptions("\nSelect second corner", firstInterPoint.Value);
                     pco.UseDashedLine = true;
                     var secondInterPoint = _doc.Editor.GetCorner(pco);
@@ -125,7 +127,7 @@ namespace GardaVik.WallSoffit
                 ObjectsUtils.DrawObjects(db, new ZalriRex.Polyline(defineingPl.Clone() as Polyline));
                 return defineingPl.Clone() as Polyline;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not OperationCanceledException)
             {
                 throw new Exception("Error occured " + ex.Message);
             }

@@ -24,8 +24,13 @@ namespace ZalvaRel
                 File.Create(LogFilePath).Dispose();
         }
 
+        // Set while this thread logs, so an exception thrown by the logging itself is not logged again.
+        [ThreadStatic] private static bool _logging;
+
         private static void OnFirstChanceException(object? sender, System.Runtime.ExceptionServices.FirstChanceExceptionEventArgs e)
         {
+            if (_logging) return;
+            _logging = true;
             try
             {
                 var message = $"[{DateTime.Now}] Exception: {e.Exception.GetType().Name}\n" +
@@ -36,6 +41,7 @@ namespace ZalvaRel
                 File.AppendAllText(LogFilePath, message);
             }
             catch { }
+            finally { _logging = false; }
         }
         //функция пустышка, чтобы не вычисляемый "кодом программы" класс static инициировал функции. 
         public static void Initialize() { }

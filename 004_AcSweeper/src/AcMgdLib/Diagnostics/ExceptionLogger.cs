@@ -128,8 +128,13 @@ public static class ExceptionLogger
         return logFilePath;
     }
 
+    // Set while this thread logs, so an exception thrown by the logging itself is not logged again.
+    [ThreadStatic] private static bool logging;
+
     private static void firstChanceException(object sender, FirstChanceExceptionEventArgs e)
     {
+        if (logging) return;
+        logging = true;
         try
         {
             // Skipping one frame leaves this handler out of the trace; true adds file and line
@@ -146,6 +151,10 @@ public static class ExceptionLogger
         {
             // Any failure here only beeps, so the handler never throws.
             Console.Beep();
+        }
+        finally
+        {
+            logging = false;
         }
     }
 

@@ -16,13 +16,14 @@ public static class DatabaseExtensions
     public static IDisposable DisableUndoRecording(this Database database)
     {
         // Disable undo recording
+        bool wasRecording = database.UndoRecording;
         Utils.DisableUndoRecording(database, true);
 
         // Return an IDisposable that will re-enable undo recording when disposed
         return new DisposeAction(() =>
         {
-            // Re-enable undo recording when the object is disposed
-            Utils.DisableUndoRecording(database, false);
+            // Re-enable undo recording when the object is disposed, if it was on before
+            if (wasRecording) Utils.DisableUndoRecording(database, false);
         });
     }
 }

@@ -111,11 +111,13 @@ namespace AcSweeper.Core
                 {
                     foreach (DBObject obj in objects)
                     {
+                        // Removed before disposing, since the set hashes on the native pointer
+                        // that Dispose clears.
+                        wrappers.Remove(obj);
                         if (dispose && obj != null && !obj.IsDisposed)
                         {
                             obj.Dispose();
                         }
-                        wrappers.Remove(obj);
                     }
                 }
                 finally
@@ -132,7 +134,12 @@ namespace AcSweeper.Core
         /// <param name="dbobj">The DBObject to dispose</param>
         public static void Remove(DBObject dbobj, bool dispose = false)
         {
-            // Disposal runs outside the lock; only the set removal is locked.
+            // Disposal runs outside the lock, after the set removal, since the set hashes on
+            // the native pointer that Dispose clears; only the set removal is locked.
+            lock (wrappers)
+            {
+                wrappers.Remove(dbobj);
+            }
             if (dispose && dbobj != null && !dbobj.IsDisposed)
             {
                 isDisposing = true;
@@ -144,10 +151,6 @@ namespace AcSweeper.Core
                 {
                     isDisposing = false;
                 }
-            }
-            lock (wrappers)
-            {
-                wrappers.Remove(dbobj);
             }
         }
 
