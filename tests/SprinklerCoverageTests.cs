@@ -35,6 +35,14 @@ public class SprinklerCoverageTests
     }
 
     [Fact]
+    public void RaisedSprinklerIsLoweredWhenTheUserAgrees()
+    {
+        var output = Host.Run("raised.dwg.txt", Nac.Concat(new[] { ">Yes", "LIST" }).ToArray());
+        Assert.Contains("Position=(3000,1000,0)", output);
+        Assert.Equal(2, Listed(output, "CoveredHatch").Length);
+    }
+
+    [Fact]
     public void MergeUnitesCoverageIntoOneLayoutHatch()
     {
         var output = Host.Run("room.dwg.txt", "NAC", ">Unit=Metric", ">Coverage=20.9", ">Merge hatches=on", ">OK", "F", "LIST");

@@ -49,7 +49,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             => (DBObject)Activator.CreateInstance(n.Type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { new IntPtr(n.Ptr), false }, null);
 
         protected internal T G<T>(string key, T def = default) => Native.P.TryGetValue(key, out var v) && v != null ? (T)v : def;
-        protected internal void S(string key, object value) => Native.P[key] = value;
+        protected internal void S(string key, object value)
+        {
+            if (!IsWriteEnabled) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotOpenForWrite);
+            Native.P[key] = value;
+        }
+        internal bool ReadOnly; // opened for read by a transaction and not upgraded
         protected internal List<T> GL<T>(string key) { if (!Native.P.TryGetValue(key, out var v) || !(v is List<T> l)) { l = new List<T>(); Native.P[key] = l; } return l; }
 
         public Database Database => NativeObject.Find(UnmanagedObject)?.Db;
@@ -59,9 +64,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId OwnerId => Database == null || Native.OwnerHandle == 0 ? ObjectId.Null : new ObjectId(Database, Native.OwnerHandle);
         public bool IsErased => Native.Erased;
         public bool IsNewObject => Database == null;
-        public bool IsWriteEnabled => true;
+        public bool IsWriteEnabled => !ReadOnly || Native.WriteOpen;
         public bool IsReadEnabled => true;
-        public void UpgradeOpen() { Database?.TransactionManager.TopTransaction?.Track(Native); }
+        public void UpgradeOpen() { ReadOnly = false; Database?.TransactionManager.TopTransaction?.Track(Native); }
         public void DowngradeOpen() { }
         public void Erase() => Erase(true);
         public virtual void Erase(bool erasing) { Native.Erased = erasing; }

@@ -269,6 +269,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var o = id.Db.Open(id, openErased);
             Track(o.Native);
+            // An open-close transaction opens each wrapper on its own; a transaction opens the object.
+            if (mode == OpenMode.ForRead) o.ReadOnly = true; else if (!(this is OpenCloseTransaction)) o.Native.WriteOpen = true;
             return o;
         }
         internal void Track(NativeObject n) { if (!snaps.ContainsKey(n)) snaps[n] = (n.CopyProps(), n.Erased, n.OwnerHandle); }

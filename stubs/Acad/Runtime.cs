@@ -35,6 +35,7 @@ namespace Autodesk.AutoCAD.Runtime
         public long Handle;
         public long OwnerHandle;
         public bool Erased;
+        internal bool WriteOpen; // opened for write by a transaction, so every wrapper of it may write
         internal static readonly Dictionary<long, NativeObject> Table = new Dictionary<long, NativeObject>();
         private static long next = 1;
         public static NativeObject Create(Type type)
