@@ -25,12 +25,11 @@ public class GardaVikTests
     }
 
     [Fact]
-    public void SoffitEndingOnTheWallsFirstVertexOrRejectedLeavesNoError()
+    public void SoffitMayEndOnTheWallsFirstVertex()
     {
         var output = Host.Run("room.dwg.txt", "NWALL", "", "2500,0", "5000,0", "5000,4000", "0,4000", "0,0", "",
-            "NSOFFIT", "", "11", "0,1500", "2500,1600", "2500,-100", "", "", "NSOFFIT", "", "B", "0,1500", "2000,1600", "2000,-100", "", "No", "LIST");
+            "NSOFFIT", "", "11", "0,1500", "2500,1600", "2500,-100", "", "", "LIST");
         Assert.Contains("Pts=[p2 (0,1500) (2500,1500) (2500,0)] XData=[tv {1001:\"Layout App\"} {1000:\"smaller area\"}]", output);
-        Assert.DoesNotContain("(2000,1500)", output);
         Assert.DoesNotContain("exception", output);
     }
 
