@@ -46,7 +46,6 @@ namespace GeneralEngineering
         {
             Database db = doc.Database;
             int count = 0;
-            var BlockCount = new Dictionary<string,double>();
             if (blkobjectIds != null)
             {
                 using (Transaction trans = db.TransactionManager.StartTransaction())

@@ -46,7 +46,6 @@ namespace GeneralEngineering
         {
             using (Transaction tr = this._db.TransactionManager.StartTransaction())
             {
-                var blockTbl = (BlockTable)tr.GetObject(this._db.BlockTableId, OpenMode.ForRead);
                 foreach (ObjectId item in mTexts)
                 {
                     var mText = tr.GetObject(item, OpenMode.ForWrite);
@@ -68,13 +67,8 @@ namespace GeneralEngineering
             using (Transaction tr = this._db.TransactionManager.StartTransaction())
             {
                 var mText = (MText)tr.GetObject(mTextid, OpenMode.ForWrite);
-                var tempWidth = mText.Width;
                 width = (float)mText.ActualWidth;
-                var tempHeight = mText.Height;
                 height = (float)mText.ActualHeight;
-                var extents = mText.Bounds;
-                var xRightmost = extents.Value.MaxPoint.X;
-                var xLeftmost = extents.Value.MinPoint.X;
 
                 tr.Commit();
             }
@@ -100,9 +94,6 @@ namespace GeneralEngineering
                 // The inline height code makes the rendered size match txtHeight, so the measured
                 // width matches the table cell.
                 objText.Contents = "\\H" + txtHeight.ToString() + ";" + name;
-
-                //Open the Block table for read
-                var bt = (BlockTable)trans.GetObject(this._db.BlockTableId, OpenMode.ForRead);
 
                 //Adds the new objects to the current space, assigns it to a mtextId
                 ObjectId mTextid = ((BlockTableRecord)trans.GetObject(this._db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(objText);
@@ -130,9 +121,7 @@ namespace GeneralEngineering
                 TblObj.TableStyle = _db.Tablestyle;
 
 
-                var TupColumnCount = FindColumnCountandTitles(bt, blkNameWithCount);
-                var columnCount = TupColumnCount.Item1;
-                var colTitles = TupColumnCount.Item2;
+                var (columnCount, colTitles) = FindColumnCountandTitles(bt, blkNameWithCount);
                 // With no block names the column count is zero; nothing is appended or committed
                 // and the returned table is never added to the drawing.
                 if (columnCount > 0 && colTitles.Count > 0)
@@ -195,7 +184,7 @@ namespace GeneralEngineering
                 var attrdefClss = RXObject.GetClass(typeof(AttributeDefinition));
                 foreach (string blkname in blkNameWithCount.Keys)
                 {
-                    var blkrec = (BlockTableRecord)trans.GetObject((ObjectId)bt[blkname], OpenMode.ForRead);
+                    var blkrec = (BlockTableRecord)trans.GetObject(bt[blkname], OpenMode.ForRead);
 
 
                     if (blkrec.HasAttributeDefinitions)
@@ -206,8 +195,6 @@ namespace GeneralEngineering
                             if (attrId.ObjectClass == attrdefClss)
                             {
                                 var attrdef = (AttributeDefinition)trans.GetObject(attrId, OpenMode.ForRead);
-                                var ntdbtxt = (attrdef.Tag);
-
                                 if (col >= table.Columns.Count) table.InsertColumns(col, 1.0, 1);
                                 table.Cells[row, col].TextString = "\\H" + txtHeight + ";" + attrdef.TextString;
                                 table.Columns[col].Width = CalculateMtextWidth(attrdef.TextString, txtHeight).Width * 1.5;
@@ -231,10 +218,6 @@ namespace GeneralEngineering
             {
                 if (blkNameWithCount.Count > 0)
                 {
-                    var frstBlkName = blkNameWithCount.Keys.First();
-                    var frstBlkRec = (BlockTableRecord)trans.GetObject((ObjectId)bt[frstBlkName], OpenMode.ForRead);
-                    var attrdefClss = RXObject.GetClass(typeof(AttributeDefinition));
-
                     int columnCount = 3; // Symbol, Block Name, Count
                     //build column title headers
                     List<string> colTitles = new List<string> { "Symbol", "Block Name", "Quantity" };
@@ -254,7 +237,7 @@ namespace GeneralEngineering
             double maxWidth = double.MinValue;
             foreach (string cnt in blkNameWithCount.Values)
             {
-                var cell = " " + cnt.ToString();
+                var cell = " " + cnt;
                 var sizeF = CalculateMtextWidth(cell, txtHeight);
                 if (sizeF.Width > maxWidth)
                 { maxWidth = sizeF.Width; }
@@ -282,7 +265,7 @@ namespace GeneralEngineering
             {
                 if (bt.Has(blkname))
                 {
-                    table.SetBlockTableRecordId(row, 0, (ObjectId)bt[blkname], true);
+                    table.SetBlockTableRecordId(row, 0, bt[blkname], true);
                     table.Rows[row].Height = txtHeight * 1.5;
                 }
                 table.Cells[row, 0].Alignment = CellAlignment.MiddleCenter;
@@ -300,7 +283,7 @@ namespace GeneralEngineering
             int row = 2;
             foreach (string blkname in blkNameWithCount.Keys)
             {
-                var txt = " " + blkname.ToString();
+                var txt = " " + blkname;
                 var sizeF = CalculateMtextWidth(txt, txtHeight);
                 table.Cells[row, 1].TextString = "\\H" + txtHeight.ToString() + ";" + txt;
                 table.Cells[row, 1].Alignment = CellAlignment.MiddleCenter;

@@ -126,7 +126,6 @@ namespace GeneralEngineering
                         var block = transaction.GetObject(entityResult.ObjectId, OpenMode.ForRead) as BlockReference;
                         // Only inserts whose block name equals this value pass the filter below.
                         BlockName = block.TrueName();
-                        var layer = block.Layer;
                     }
                     catch (Autodesk.AutoCAD.Runtime.Exception e)
                     {

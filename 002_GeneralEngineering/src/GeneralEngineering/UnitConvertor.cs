@@ -13,11 +13,12 @@ namespace GeneralEngineering
     public class UnitConvertor : Form
     {
         /// <summary>
-        /// _flag1 stops the origin handler while the target handler writes the origin boxes; _flag2
-        /// does the reverse. Without them the two handlers would keep triggering each other.
+        /// _writingOrigin stops the origin handler while the target handler writes the origin boxes;
+        /// _writingTarget does the reverse. Without them the two handlers would keep triggering
+        /// each other.
         /// </summary>
-        private bool _flag1 = false;
-        private bool _flag2 = false;
+        private bool _writingOrigin = false;
+        private bool _writingTarget = false;
         private IContainer components = null;
         private CustomBorderTextBox origin1TextBox;
         private ComboBox originComboBox;
@@ -77,7 +78,7 @@ namespace GeneralEngineering
         }
         private void origin1TextBox_TextChanged(object sender, EventArgs e)
         {
-            if (_flag1) return;
+            if (_writingOrigin) return;
             string origin = "";
             if (originComboBox.SelectedItem.ToString() == "ft-in")
             {
@@ -100,7 +101,7 @@ namespace GeneralEngineering
             // The target list can have no selection yet while DataSource is being rebound.
             if (targetComboBox.SelectedItem != null)
             {
-                _flag2 = true;
+                _writingTarget = true;
                 var result = convertUnit.Convert(origin, originComboBox.SelectedItem.ToString(), "", targetComboBox.SelectedItem.ToString(), 1);
                 // An empty input comes back as "0"; it is blanked so the empty field stays empty.
                 if (origin == "" && result.Item1 == "0")
@@ -117,7 +118,7 @@ namespace GeneralEngineering
                 {
                     target2TextBox.Text = result.Item2;
                 }
-                _flag2 = false;
+                _writingTarget = false;
             }
         }
         /// <summary>
@@ -126,7 +127,7 @@ namespace GeneralEngineering
         /// </summary>
         private void target1TextBox_TextChanged(object sender, EventArgs e)
         {
-            if (_flag2) return;
+            if (_writingTarget) return;
             string target;
             if (targetComboBox.SelectedItem.ToString() == "ft-in")
             {
@@ -142,7 +143,7 @@ namespace GeneralEngineering
             {
                 target = target1TextBox.Text;
             }
-            _flag1 = true;
+            _writingOrigin = true;
             var result = convertUnit.Convert(target, targetComboBox.SelectedItem.ToString(), "", originComboBox.SelectedItem.ToString(), 1);
             if (target == "" && result.Item1 == "0")
             {
@@ -157,7 +158,7 @@ namespace GeneralEngineering
             {
                 origin2TextBox.Text = result.Item2;
             }
-            _flag1 = false;
+            _writingOrigin = false;
         }
         private void UnitConvertor_KeyDown(object sender, KeyEventArgs e)
         {

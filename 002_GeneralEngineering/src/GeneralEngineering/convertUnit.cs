@@ -8,11 +8,11 @@ namespace GeneralEngineering
     internal class convertUnit
     {
         /// <summary>
-        /// When i is 1, originUnit is the source and targetUnit the destination. When i is 2, the
-        /// switches run the other way, keyed first on targetUnit. The second item is filled only
-        /// for ft-in results and holds the inches. originUnit2 is not read.
+        /// When direction is 1, originUnit is the source and targetUnit the destination. When
+        /// direction is 2, the switches run the other way, keyed first on targetUnit. The second
+        /// item is filled only for ft-in results and holds the inches. originUnit2 is not read.
         /// </summary>
-        public static (String, String) Convert(string input, String originUnit,string originUnit2, String targetUnit,int i)
+        public static (String, String) Convert(string input, String originUnit,string originUnit2, String targetUnit,int direction)
         {
             // Text that does not parse gives 0, so bad input converts as zero instead of failing.
             double.TryParse(input, out double number);
@@ -24,7 +24,7 @@ namespace GeneralEngineering
             {
 
 
-                if (i == 1)
+                if (direction == 1)
                 {
                     //linear
                     switch (originUnit)
@@ -45,17 +45,17 @@ namespace GeneralEngineering
                                     // Metres go to total inches first. For example, 2 m gives
                                     // 78.74 in, which is 6 ft and 6.74 in, and that rounds to 7
                                     // in.
-                                    var a226s = Math.Round(number * 39.37, 2);
+                                    var totalInches = Math.Round(number * 39.37, 2);
                                     // The cast binds before the division, so whole inches are
                                     // divided by 12 using integer division.
-                                    int feet226 = (int)a226s / 12;
-                                    double inches313 = a226s - (feet226 * 12);
+                                    int feet = (int)totalInches / 12;
+                                    double inches = totalInches - (feet * 12);
                                     // A remainder that rounds to 12 inches carries into the feet;
                                     // for example, 71.6 in shows as 6 ft 0 in.
-                                    if (Math.Round(inches313, MidpointRounding.AwayFromZero) == 12) { feet226++; inches313 = 0; }
+                                    if (Math.Round(inches, MidpointRounding.AwayFromZero) == 12) { feet++; inches = 0; }
 
-                                    result = feet226.ToString();
-                                    result2 = Math.Round(inches313, MidpointRounding.AwayFromZero).ToString();
+                                    result = feet.ToString();
+                                    result2 = Math.Round(inches, MidpointRounding.AwayFromZero).ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 39.37, 2)).ToString();
@@ -77,13 +77,13 @@ namespace GeneralEngineering
                                 case "ft-in":
                                     // For example, 1000 mm gives 39.37 in, which is 3 ft with 3.37
                                     // in left, and that rounds to 3 in.
-                                    var a226d = Math.Round(number * 0.03937, 2);
-                                    int feet226d = (int)a226d / 12;
-                                    double inches313d = a226d - (feet226d * 12);
-                                    if (Math.Round(inches313d, MidpointRounding.AwayFromZero) == 12) { feet226d++; inches313d = 0; }
+                                    var totalInches = Math.Round(number * 0.03937, 2);
+                                    int feet = (int)totalInches / 12;
+                                    double inches = totalInches - (feet * 12);
+                                    if (Math.Round(inches, MidpointRounding.AwayFromZero) == 12) { feet++; inches = 0; }
 
-                                    result = feet226d.ToString();
-                                    result2 = Math.Round(inches313d, MidpointRounding.AwayFromZero).ToString();
+                                    result = feet.ToString();
+                                    result2 = Math.Round(inches, MidpointRounding.AwayFromZero).ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 0.03937, 2)).ToString();
@@ -105,13 +105,13 @@ namespace GeneralEngineering
                                 case "ft-in":
                                     // The fractional part of the feet becomes inches. For example,
                                     // 5.75 ft gives 5 ft and 9 in.
-                                    var a226f = Math.Round(number, 2);
-                                    int feet226f = (int)a226f;
-                                    double inches313f = a226f * 12 - (feet226f * 12);
-                                    if (Math.Round(inches313f, MidpointRounding.AwayFromZero) == 12) { feet226f++; inches313f = 0; }
+                                    var roundedFeet = Math.Round(number, 2);
+                                    int feet = (int)roundedFeet;
+                                    double inches = roundedFeet * 12 - (feet * 12);
+                                    if (Math.Round(inches, MidpointRounding.AwayFromZero) == 12) { feet++; inches = 0; }
 
-                                    result = feet226f.ToString();
-                                    result2 = Math.Round(inches313f, MidpointRounding.AwayFromZero).ToString();
+                                    result = feet.ToString();
+                                    result2 = Math.Round(inches, MidpointRounding.AwayFromZero).ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 12, 2)).ToString();
@@ -223,7 +223,7 @@ namespace GeneralEngineering
                 }
                 // The reversed direction uses the same factors as the forward table with the
                 // switch keys swapped, and ft-in returns only whole feet with no inches.
-                if (i == 2)
+                if (direction == 2)
                 {
                     switch (targetUnit)
                     {
@@ -240,10 +240,10 @@ namespace GeneralEngineering
                                     result = (Math.Round(number * 3.28084, 2)).ToString();
                                     break;
                                 case "ft-in":
-                                    var a226s = Math.Round(number * 39.37, 2);
-                                    int feet226 = (int)a226s / 12;
+                                    var totalInches = Math.Round(number * 39.37, 2);
+                                    int feet = (int)totalInches / 12;
 
-                                    result = feet226.ToString();
+                                    result = feet.ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 39.37, 2)).ToString();
@@ -263,10 +263,10 @@ namespace GeneralEngineering
                                     result = (Math.Round(number * 0.00328084, 2)).ToString();
                                     break;
                                 case "ft-in":
-                                    var a226d = Math.Round(number * 0.03937, 2);
-                                    int feet226d = (int)a226d / 12;
+                                    var totalInches = Math.Round(number * 0.03937, 2);
+                                    int feet = (int)totalInches / 12;
 
-                                    result = feet226d.ToString();
+                                    result = feet.ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 0.03937, 2)).ToString();
@@ -289,8 +289,8 @@ namespace GeneralEngineering
 
                                     // The cast and integer division drop any fraction. For
                                     // example, 5.75 gives 69 in, then 69 / 12 = 5.
-                                    var a226f = (int)Math.Round(number * 12, 2) / 12;
-                                    result = a226f.ToString();
+                                    var feet = (int)Math.Round(number * 12, 2) / 12;
+                                    result = feet.ToString();
                                     break;
                                 case "in":
                                     result = (Math.Round(number * 12, 2)).ToString();
