@@ -43,10 +43,10 @@ namespace GardaVik
             {
                 tempvector = -1 * tempvector;
             }
-            Point3d ptEnd = GetClosesstPoint(_WallPolyline, EndPoint, tempvector);
+            Point3d ptEnd = GetClosestPoint(_WallPolyline, EndPoint, tempvector);
             // Both rays share one direction, so the two ends extend parallel toward the same wall
             // side.
-            Point3d stEnd = GetClosesstPoint(_WallPolyline, InscribedSoffit.GetPoint3dAt(0), tempvector);
+            Point3d stEnd = GetClosestPoint(_WallPolyline, InscribedSoffit.GetPoint3dAt(0), tempvector);
             PolylineToBeBreaked.AddVertexAt(0, stEnd.Convert2d(), 0, 0, 0);
 
             // Soffit vertices shift up by one because the wall hit occupies index 0; bulges are
@@ -67,13 +67,13 @@ namespace GardaVik
             return lineDir;
         }
         /// <summary>
-        /// Find the closesst point from a 3dpoint from a polyline with specific direction.
+        /// Find the closest point from a 3dpoint from a polyline with specific direction.
         /// </summary>
         /// <param name="wallPolyline">The polyline with which the ray's to be interseted.</param>
         /// <param name="pt">The point from which the ray to be cast.</param>
         /// <param name="vector">The direction in which the ray to be casted.</param>
         /// <returns></returns>
-        private Point3d GetClosesstPoint(Polyline wallPolyline, Point3d pt, Vector3d vector)
+        private Point3d GetClosestPoint(Polyline wallPolyline, Point3d pt, Vector3d vector)
         {
             // Walls farther than 100000 drawing units along the ray are never hit.
             Line ray = new Line(pt, pt.Add(100000.0 * vector));

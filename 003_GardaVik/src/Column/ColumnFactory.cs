@@ -27,12 +27,12 @@ namespace GardaVik.Column
 				item.ColorIndex = 256;
 				// Width is 13 drawing units for feet and 6 for any other unit.
 				item.ConstantWidth  = unit == Unit.FEET ? 13 : 6;
-				Dictionary<string, string> chipmap = new Dictionary<string, string>() { { "type", ObstructionType.COLUMN.ToString() } };
+				Dictionary<string, string> data = new Dictionary<string, string>() { { "type", ObstructionType.COLUMN.ToString() } };
 				cur.AppendEntity(item);
 				tr.AddNewlyCreatedDBObject(item, true);
 				// Extended data can only be attached after the entity is in the database, so this
 				// follows AddNewlyCreatedDBObject.
-				XDataUtil.SetXdata(tr, item, "BeamRuleApp", chipmap);
+				XDataUtil.SetXdata(tr, item, "BeamRuleApp", data);
 			}
 			tr.Commit();
 		}

@@ -21,8 +21,8 @@ namespace GardaVik.Objects
         public static Point3d FindReflectionOnPolyline(this Point3d pt, ZalriRex.Polyline pl, double MAXVALUE = 100000)
         {
             Point3d closestPoint = pt.Add(new Vector3d(MAXVALUE, MAXVALUE, MAXVALUE));
-            int num = pl.Closed ? pl.NumberOfVertices : pl.NumberOfVertices - 1;
-            for (int i = 0; i < num; i++)
+            int segmentCount = pl.Closed ? pl.NumberOfVertices : pl.NumberOfVertices - 1;
+            for (int i = 0; i < segmentCount; i++)
             {
                 Point3d point = pl.GetLineSegmentAt(i).GetClosestPointTo(pt).Point;
                 if (point.DistanceTo(pt) < closestPoint.DistanceTo(pt))
@@ -32,27 +32,26 @@ namespace GardaVik.Objects
             }
             return closestPoint;
         }
-        internal static ObjectId GetIntermidiateBlock(string blkName)
+        internal static ObjectId GetIntermediateBlock(string blkName)
         {
-            var db = Application.DocumentManager.MdiActiveDocument.Database;
-            string interMName = GetIntermiateName(blkName);
+            string interMName = GetIntermediateName(blkName);
             if (!BlockDefs.TryGetBlock(interMName, out ObjectId id))
             {
                 return ObjectId.Null;
             }
             return id;
         }
-        internal static ObjectId GetIntermidiateBlock(ObjectId blkRefID)
+        internal static ObjectId GetIntermediateBlock(ObjectId blkRefID)
         {
             ObjectId result;
             using (Transaction transaction = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
             {
-                result = LocalUtils.GetIntermidiateBlock((transaction.GetObject(blkRefID, OpenMode.ForWrite) as BlockTableRecord).Name);
+                result = LocalUtils.GetIntermediateBlock((transaction.GetObject(blkRefID, OpenMode.ForWrite) as BlockTableRecord).Name);
                 transaction.Commit();
             }
             return result;
         }
-        internal static string GetIntermiateName(string ordinaryName)
+        internal static string GetIntermediateName(string ordinaryName)
         {
             if (ordinaryName.Contains("high"))
             {
@@ -68,7 +67,7 @@ namespace GardaVik.Objects
             }
             return ordinaryName;
         }
-        internal static void ToggleEntitesVisibilityState(IEnumerable<Entity> entities, bool visible)
+        internal static void ToggleEntitiesVisibilityState(IEnumerable<Entity> entities, bool visible)
         {
             using (Transaction transaction = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
             {
@@ -85,10 +84,9 @@ namespace GardaVik.Objects
         }
         internal static double GetDistanceToPl(Point3d vertex, ZalriRex.Polyline pl)
         {
-            var db = Application.DocumentManager.MdiActiveDocument.Database;
             double distance = double.MaxValue;
-            int num = pl.Closed ? pl.NumberOfVertices : pl.NumberOfVertices - 1;
-            for (int i = 0; i < num; i++)
+            int segmentCount = pl.Closed ? pl.NumberOfVertices : pl.NumberOfVertices - 1;
+            for (int i = 0; i < segmentCount; i++)
             {
                 if (pl.GetSegmentType(i) != SegmentType.Line)
                 {

@@ -48,15 +48,10 @@ namespace GardaVik.Objects
                 wallReg = new Region(Structures.Wall.ToRegion());
 
 
-            var ed = PAcad.DocumentManager.MdiActiveDocument.Editor;
             var db = PAcad.DocumentManager.MdiActiveDocument.Database;
 
             if (obstaclePl.NumberOfVertices != 4)
                 return;
-
-
-
-            var ObjectTypeTemp = objectType;
 
             // The 0.1 growth on every side gives a slightly larger region for outlines that are
             // not clipped, e.g. a 600 x 600 box becomes 600.2 x 600.2.
@@ -125,8 +120,6 @@ namespace GardaVik.Objects
             // Reordering to bottom-left, bottom-right, top-right, top-left assumes the clipped
             // result is still an axis-aligned rectangle.
             newPl = SortPl(new Polyline(newPl));
-            _ = reg.Area;
-            _ = ExtendedPl.Area;
 
             newPl.Layer = NSVLIBConstants.Enums.NSVLayers.NSVConstCoveredArea.ToString();
             newPl.LineWeight = LineWeight.LineWeight060;
@@ -134,7 +127,7 @@ namespace GardaVik.Objects
             // invisible entities, so a made-visible mark drops out of them.
             newPl.Visible = false;
             db.DrawObjects([newPl]);
-            AddXData(ObjectTypeTemp, newPl, thickness, elevation, _unit);
+            AddXData(objectType, newPl, thickness, elevation, _unit);
 
 
         }
@@ -144,8 +137,6 @@ namespace GardaVik.Objects
         /// </summary>
         private static Polyline StickToPl(Polyline obstaclePl, Polyline plToStickTo)
         {
-            var db = PAcad.DocumentManager.MdiActiveDocument.Database;
-
             Dictionary<Vector2d, Vector2d> dic = new();
 
             var tolerance = InputData.Unit == Unit.Metric ? 50 : 5;
@@ -202,7 +193,7 @@ namespace GardaVik.Objects
             {
                 Point3d midPoint = obstaclePl.GetPoint3dAt(i);
 
-                foreach (var plSoffit in Structures.SoffitStructutes ?? [])
+                foreach (var plSoffit in Structures.SoffitStructures ?? [])
                 {
                     if (midPoint.GetDistanceToPl(plSoffit) <= tolerance)
                     {
@@ -233,7 +224,6 @@ namespace GardaVik.Objects
         /// </summary>
         public static void CreateCircle(Circle obstacleCircle, NSVObjects.ObjectType objType, double thickness, double elevation, Unit unit)
         {
-            var ed = PAcad.DocumentManager.MdiActiveDocument.Editor;
             var db = PAcad.DocumentManager.MdiActiveDocument.Database;
 
             DeleteOldShit(obstacleCircle.Clone() as Circle);
@@ -266,8 +256,8 @@ namespace GardaVik.Objects
             Dictionary<string, string> data = new()
             {
                 { "type", objType.ToString() },
-                { "ToCeiling", ((elevation) * convertionFactor).ToString() },
-                { "Thickness", ((thickness) * convertionFactor).ToString() }
+                { "ToCeiling", (elevation * convertionFactor).ToString() },
+                { "Thickness", (thickness * convertionFactor).ToString() }
             };
 
             XDataUtil.SetXdata(tr, e!, NSVLIBConstants.Enums.NSVRegAppNames.NSVXdata.ToString(), data);
@@ -280,10 +270,6 @@ namespace GardaVik.Objects
         /// </summary>
         private static Polyline SortPl(Polyline sourcePl)
         {
-
-            var db = PAcad.DocumentManager.MdiActiveDocument.Database;
-
-
             if (sourcePl == null)
                 throw new ArgumentNullException(nameof(sourcePl));
 
@@ -292,14 +278,14 @@ namespace GardaVik.Objects
 
 
 
-            // Step 1: Extract points from the polyline
+            // Extract points from the polyline
             var points = new List<Point2d>();
             for (int i = 0; i < sourcePl.NumberOfVertices; i++)
             {
                 points.Add(sourcePl.GetPoint2dAt(i));
             }
 
-            // Step 2: Find the bounding box corners
+            // Find the bounding box corners
             var minX = points.Min(p => p.X);
             var maxX = points.Max(p => p.X);
             var minY = points.Min(p => p.Y);
@@ -310,7 +296,7 @@ namespace GardaVik.Objects
             var topRight = points.First(p => Math.Abs(p.X - maxX) < 0.001 && Math.Abs(p.Y - maxY) < 0.001);
             var topLeft = points.First(p => Math.Abs(p.X - minX) < 0.001 && Math.Abs(p.Y - maxY) < 0.001);
 
-            // Step 5: Create a new polyline with sorted points
+            // Create a new polyline with sorted points
             var sortedPl = new Polyline();
             sortedPl.AddVertexAt(0, bottomLeft, 0, 0, 0);
             sortedPl.AddVertexAt(1, bottomRight, 0, 0, 0);
@@ -362,10 +348,10 @@ namespace GardaVik.Objects
 
             Region reg;
 
-            if (sourceObj is Polyline)
-                reg = new Region(ExtendPl(SortPl(new Polyline(sourceObj as Autodesk.AutoCAD.DatabaseServices.Polyline)), 3).ToRegion());
-            else if (sourceObj is Circle)
-                reg = new Region((sourceObj as Circle)!.ToRegion());
+            if (sourceObj is Polyline polyline)
+                reg = new Region(ExtendPl(SortPl(new Polyline(polyline)), 3).ToRegion());
+            else if (sourceObj is Circle circle)
+                reg = new Region(circle.ToRegion());
             else return;
 
             SelectionFilter filter = new(
@@ -386,10 +372,10 @@ namespace GardaVik.Objects
                     continue;
                 if (entToBeDeleted.Visible) continue;
                 Point3d center;
-                if (entToBeDeleted is Autodesk.AutoCAD.DatabaseServices.Polyline)
-                    center = (entToBeDeleted as Autodesk.AutoCAD.DatabaseServices.Polyline)!.Centroid();
-                else if (entToBeDeleted is Circle)
-                    center = ((Circle)entToBeDeleted).Center;
+                if (entToBeDeleted is Autodesk.AutoCAD.DatabaseServices.Polyline markPolyline)
+                    center = markPolyline.Centroid();
+                else if (entToBeDeleted is Circle markCircle)
+                    center = markCircle.Center;
                 else continue;
 
                 if (reg.IsPointInside(center))

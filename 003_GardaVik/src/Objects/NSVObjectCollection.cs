@@ -19,7 +19,7 @@ namespace GardaVik.Objects
     /// </summary>
     internal class NSVObjectCollection
     {
-        protected static NSVObjectCollection _instacne;
+        protected static NSVObjectCollection _instance;
         public IEnumerable<INSVObject> TotalNSVObjects => NSVObjectsInternal.ToArray();
         protected List<INSVObject> NSVObjectsInternal { get; set; }
 
@@ -54,10 +54,9 @@ namespace GardaVik.Objects
 
                     Zone zone;
                     Autodesk.AutoCAD.Geometry.Point3d centerPoint;
-                    if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline)
+                    if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline pl)
                     {
-                        var pl = ent as Autodesk.AutoCAD.DatabaseServices.Polyline;
-                        centerPoint = pl!.Centroid();
+                        centerPoint = pl.Centroid();
                         // Marks whose centre lies outside the wall are skipped, and never reach
                         // the zone.
                         if (!Check.IsPointInside(Structures.Wall, centerPoint)) continue;
@@ -75,8 +74,6 @@ namespace GardaVik.Objects
 
                     // Every object is built with the MEP2023_R1 edition and the NSV standard.
                     NSVObject nsvObject = new(centerPoint, zone, objtype, StandardEdition.MEP2023_R1, StandardName.NSV);
-
-                    var m = nsvObject.Message;
 
                     // Marks whose restricted regions match one already listed are added only once.
                     if (!Contains(nsvObject))
@@ -112,11 +109,11 @@ namespace GardaVik.Objects
             Transaction tr = db.TransactionManager.TopTransaction;
             foreach (ObjectId item in res.Value.GetObjectIds())
             {
-                if (tr.GetObject(item, OpenMode.ForWrite) is not Entity entToBeDeleted)
+                if (tr.GetObject(item, OpenMode.ForWrite) is not Entity entity)
                     continue;
-                if (entToBeDeleted.Visible) continue;
+                if (entity.Visible) continue;
 
-                allEntity.Add(entToBeDeleted);
+                allEntity.Add(entity);
             }
             return allEntity;
         }
@@ -124,9 +121,9 @@ namespace GardaVik.Objects
         {
             // Created lazily on first request; later calls return the same instance until
             // KillInstance clears it.
-            _instacne ??= new NSVObjectCollection();
+            _instance ??= new NSVObjectCollection();
 
-            return _instacne;
+            return _instance;
         }
 
         public bool Contains(INSVObject nsvObject)
@@ -146,7 +143,7 @@ namespace GardaVik.Objects
         /// </summary>
         public void KillInstance()
         {
-            _instacne = null;
+            _instance = null;
         }
     }
 }

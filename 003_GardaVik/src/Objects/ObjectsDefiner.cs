@@ -31,7 +31,7 @@ namespace GardaVik.Objects
             InputData.Unit = unit;
             _unit = unit;
             Structures.Wall = new ZalriRex.Polyline(wall);
-            Structures.SoffitStructutes = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item));
+            Structures.SoffitStructures = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item));
             _wallSet = true;
         }
 
@@ -58,7 +58,7 @@ namespace GardaVik.Objects
                 }
                 point = promptPointResult.Value;
             }
-            // Fills Structures.Wall and Structures.SoffitStructutes as a side effect before the
+            // Fills Structures.Wall and Structures.SoffitStructures as a side effect before the
             // dialog reads them.
             RoomWallsFinder.Find(point.Value);
             ObjectCreatorForm objectCreatorForm = new(_unit, true);
@@ -68,7 +68,7 @@ namespace GardaVik.Objects
         public void CreateObjects(Polyline wallPl)
         {
             Structures.Wall = new ZalriRex.Polyline(wallPl);
-            Structures.SoffitStructutes = RoomWallsFinder.GetSoffitsWithinWallPolyline(Structures.Wall);
+            Structures.SoffitStructures = RoomWallsFinder.GetSoffitsWithinWallPolyline(Structures.Wall);
             ObjectCreatorForm objectCreatorForm = new(_unit, true);
             objectCreatorForm.ShowDialog();
         }
@@ -91,11 +91,10 @@ namespace GardaVik.Objects
         }
         public void CreateObjectsWithoutWall()
         {
-            _ = Application.DocumentManager.MdiActiveDocument.Editor;
             // Clearing the shared state keeps a previous room's wall and soffits from leaking into
             // this dialog.
             Structures.Wall = null;
-            Structures.SoffitStructutes = null;
+            Structures.SoffitStructures = null;
             ObjectCreatorForm objectCreatorForm = new(_unit, false);
             objectCreatorForm.ShowDialog();
         }

@@ -63,7 +63,7 @@ namespace GardaVik.Objects
                 }
 
                 Structures.Wall = wall;
-                Structures.SoffitStructutes = GetSoffitsWithinWallPolyline(wall);
+                Structures.SoffitStructures = GetSoffitsWithinWallPolyline(wall);
                 return wall;
             }
             catch (Exception ex)
@@ -77,12 +77,12 @@ namespace GardaVik.Objects
         /// Returns null, not an empty list, when no soffit polyline on the soffit layer crosses the
         /// wall outline.
         /// </summary>
-        public static List<Polyline> GetSoffitsWithinWallPolyline(Polyline nSVWall)
+        public static List<Polyline> GetSoffitsWithinWallPolyline(Polyline wall)
         {
             Point3dCollection point3Ds = new();
-            for (int i = 0; i < nSVWall.NumberOfVertices; i++)
+            for (int i = 0; i < wall.NumberOfVertices; i++)
             {
-                _ = point3Ds.Add(nSVWall.GetPoint3dAt(i));
+                point3Ds.Add(wall.GetPoint3dAt(i));
             }
             SelectionFilter selectionFilter = new(
                 new TypedValue[]
@@ -91,8 +91,8 @@ namespace GardaVik.Objects
                         new TypedValue((int)DxfCode.LayerName, NSVLayers.Defuser_Soffit.ToString())
                 }
             );
-            Document devicePdocument = Application.DocumentManager.MdiActiveDocument;
-            PromptSelectionResult promptSelectionResult = devicePdocument.Editor.SelectCrossingPolygon(point3Ds, selectionFilter);
+            Document document = Application.DocumentManager.MdiActiveDocument;
+            PromptSelectionResult promptSelectionResult = document.Editor.SelectCrossingPolygon(point3Ds, selectionFilter);
             if (promptSelectionResult.Status != PromptStatus.OK)
             {
                 return null;
@@ -100,13 +100,13 @@ namespace GardaVik.Objects
 
             ObjectIdCollection deviceObjectIds = new(promptSelectionResult.Value.GetObjectIds());
             List<Polyline> soffitRestrictionZonePl = new();
-            using OpenCloseTransaction transaction = devicePdocument.Database.TransactionManager.StartOpenCloseTransaction();
+            using OpenCloseTransaction transaction = document.Database.TransactionManager.StartOpenCloseTransaction();
             foreach (ObjectId objectId in deviceObjectIds)
             {
                 // Opened for write because ChooseStructure receives the entity and may modify it.
                 if (transaction.GetObject(objectId, OpenMode.ForWrite) is Autodesk.AutoCAD.DatabaseServices.Polyline diffuserPl)
                 {
-                    WallSoffit.BuildSingleSoffitStructure.ChooseStructure(devicePdocument, new ZalriRex.Polyline(diffuserPl), nSVWall);
+                    WallSoffit.BuildSingleSoffitStructure.ChooseStructure(document, new ZalriRex.Polyline(diffuserPl), wall);
                     // The result is read from a static field that ChooseStructure sets, so the two
                     // calls must stay paired and in order.
                     ZalriRex.Polyline completePolyline = WallSoffit.BuildSingleSoffitStructure._completePolyline;

@@ -10,7 +10,7 @@ namespace GardaVik.Objects
     static class Structures
     {
         public static Polyline Wall { get; set; }
-        public static List<Polyline> SoffitStructutes { get; internal set; } = new List<Polyline>();
+        public static List<Polyline> SoffitStructures { get; internal set; } = new List<Polyline>();
     }
 
 }

@@ -24,7 +24,6 @@ namespace GardaVik.Objects
         public Zone(Unit unit, ObjectType type, Entity entity, StandardEdition standardEdition, StandardName standardName)
         {
             InputData.Unit = unit;
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
             NSVObjectGeometrics NSVObjectGeometrics;
             try
             {
@@ -75,10 +74,9 @@ namespace GardaVik.Objects
         {
             // Clones keep the shared Structures from holding references to the caller's entities.
             Structures.Wall = wallPl == null ? null : new ZalriRex.Polyline(wallPl.Clone() as Polyline);
-            Structures.SoffitStructutes = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item.Clone() as Polyline));
+            Structures.SoffitStructures = soffitStructures.ConvertAll(static item => new ZalriRex.Polyline(item.Clone() as Polyline));
 
             InputData.Unit = unit;
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
             NSVObjectGeometrics NSVObjectGeometrics;
             try
             {

@@ -16,7 +16,7 @@ namespace GardaVik.WallSoffit
         private static Document _doc;
         private static Database _db;
 
-        private static ZalriRex.Polyline _soffiPl;
+        private static ZalriRex.Polyline _soffitPl;
         private static ZalriRex.Polyline _soffitFace = new ZalriRex.Polyline();
         private static ZalriRex.Polyline _wallSegment = new ZalriRex.Polyline();
         private static ZalriRex.Region _region = new ZalriRex.Region();
@@ -29,7 +29,7 @@ namespace GardaVik.WallSoffit
             _doc = doc;            
             _db = _doc.Database;
             _soffitFace = soffitPolyline;
-            _soffiPl = null;
+            _soffitPl = null;
             _wallPl = wallPL;
             FindWallSegment();            
         }
@@ -38,17 +38,16 @@ namespace GardaVik.WallSoffit
         {
             
             // A closed soffit is first opened against the wall so that it has a start and end
-            // point to cut at. The closed original is kept in _soffiPl because the XData choice is
+            // point to cut at. The closed original is kept in _soffitPl because the XData choice is
             // stored on it.
             if (_soffitFace.Closed)
             {
                 var inscribed = new Inscribed(_wallPl);
-                _soffiPl = _soffitFace;
+                _soffitPl = _soffitFace;
                 _soffitFace = inscribed.OpenInscribed(new ZalriRex.Polyline(_soffitFace.Clone() as Autodesk.AutoCAD.DatabaseServices.Polyline));
                 _inscribed = true;
                 _wallSegment = _wallPl;
             }
-            var soffitNumberOfVertices = _soffitFace.NumberOfVertices;
             var startPoint = _wallPl.GetClosestPointTo(_soffitFace.StartPoint, false);
             var startParam = _wallPl.GetParameterAtPoint(startPoint);
             var endPoint = _wallPl.GetClosestPointTo(_soffitFace.EndPoint, false);
@@ -86,7 +85,6 @@ namespace GardaVik.WallSoffit
                 if(smallerPolyline == completePolyline1)
                 {
                     wallSegment = wallSegment1;
-                    smallerPolyline = completePolyline1;
                     wallSegmentToReverse = wallSegment2;
                     completePolylineToReverse = completePolyline2;
                 }
@@ -101,9 +99,9 @@ namespace GardaVik.WallSoffit
                 // When a closed original exists, its stored choice takes priority over the one on
                 // the opened copy.
                 var soffitClass = ReadXdata(_soffitFace, "Layout App");
-                if (_soffiPl != null)
+                if (_soffitPl != null)
                 {
-                    soffitClass = ReadXdata(_soffiPl, "Layout App");
+                    soffitClass = ReadXdata(_soffitPl, "Layout App");
                 }
                 // With no choice stored, the user decides and the answer is written back, so later
                 // runs skip the prompt.
@@ -131,7 +129,7 @@ namespace GardaVik.WallSoffit
                             }
                             else
                             {
-                                _db.RemoveObject(new ObjectIdCollection { _soffiPl.ObjectId });
+                                _db.RemoveObject(new ObjectIdCollection { _soffitPl.ObjectId });
                             }
                             
                         }
@@ -228,7 +226,7 @@ namespace GardaVik.WallSoffit
                  }
                  else
                  {
-                     SetXData(tr, _soffiPl.ObjectId, "Layout App", "smaller area");
+                     SetXData(tr, _soffitPl.ObjectId, "Layout App", "smaller area");
 
                  }                
 
@@ -262,7 +260,7 @@ namespace GardaVik.WallSoffit
                             }
                             else
                             {
-                                SetXData(tr, _soffiPl.ObjectId, "Layout App", "larger area");
+                                SetXData(tr, _soffitPl.ObjectId, "Layout App", "larger area");
                             }
                             polylineToReturn = wallSegmentToReverse;
                             polylineToReverse = completePolylineToReverse;
@@ -277,7 +275,7 @@ namespace GardaVik.WallSoffit
                             }
                             else
                             {
-                                SetXData(tr, _soffiPl.ObjectId, "Layout App", "smaller area");
+                                SetXData(tr, _soffitPl.ObjectId, "Layout App", "smaller area");
 
                             }
                             polylineToReturn = wallSegmentToUse;
@@ -313,8 +311,8 @@ namespace GardaVik.WallSoffit
             // the world origin with the current UCS normal, which matches GetPoint2dAt's
             // coordinates only when the wall lies in that plane.
             Matrix3d currentUCS = _doc.Editor.CurrentUserCoordinateSystem;
-            Point3d origin = new Point3d(0, 0, 0);
-            Vector3d normal = new Vector3d(0, 0, 1);
+            Point3d origin = Point3d.Origin;
+            Vector3d normal = Vector3d.ZAxis;
             normal = normal.TransformBy(currentUCS);
             Plane plane = new Plane(origin, normal);
 
@@ -412,8 +410,8 @@ namespace GardaVik.WallSoffit
                                                        out ZalriRex.Polyline completePolyline2)
         {
             Matrix3d currentUCS = _doc.Editor.CurrentUserCoordinateSystem;
-            Point3d origin = new Point3d(0, 0, 0);
-            Vector3d normal = new Vector3d(0, 0, 1);
+            Point3d origin = Point3d.Origin;
+            Vector3d normal = Vector3d.ZAxis;
             normal = normal.TransformBy(currentUCS);
             Plane plane = new Plane(origin, normal);
             Point2d point;
