@@ -11,7 +11,7 @@ namespace NSVLibUtils
         private readonly Dictionary<ObjectId, bool> _saved = new Dictionary<ObjectId, bool>();
 
         /// <summary>Turns off every layer but the wall layer, remembering each layer's state.</summary>
-        public void OffAllLayersExcetpWall()
+        public void OffAllLayersExceptWall()
         {
             ForEachLayer((layer, tr) =>
             {

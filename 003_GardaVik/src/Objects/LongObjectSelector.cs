@@ -35,12 +35,12 @@ namespace GardaVik.Objects
             {
                 SelectionFilter filter = new SelectionFilter(new TypedValue[]
                 {
-                    new TypedValue(-4, "<and"),
-                    new TypedValue(0, "LINE,LWPOLYLINE"),
-                    new TypedValue(-4, "<not"),
-                    new TypedValue(8, NSVLayers.NSVWall.ToString()),
-                    new TypedValue(-4, "not>"),
-                    new TypedValue(-4, "and>")
+                    new TypedValue((int)DxfCode.Operator, "<and"),
+                    new TypedValue((int)DxfCode.Start, "LINE,LWPOLYLINE"),
+                    new TypedValue((int)DxfCode.Operator, "<not"),
+                    new TypedValue((int)DxfCode.LayerName, NSVLayers.NSVWall.ToString()),
+                    new TypedValue((int)DxfCode.Operator, "not>"),
+                    new TypedValue((int)DxfCode.Operator, "and>")
                 });
                 PromptSelectionOptions options = new PromptSelectionOptions
                 {

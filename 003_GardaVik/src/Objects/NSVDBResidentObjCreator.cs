@@ -356,7 +356,7 @@ namespace GardaVik.Objects
 
             SelectionFilter filter = new(
             [
-                new TypedValue(0, "CIRCLE,LWPOLYLINE"),
+                new TypedValue((int)DxfCode.Start, "CIRCLE,LWPOLYLINE"),
                 new TypedValue((int)DxfCode.LayerName, NSVLIBConstants.Enums.NSVLayers.NSVConstCoveredArea.ToString())
             ]);
             var res = ed.SelectAll(filter);

@@ -5,12 +5,12 @@ namespace PotentialCoverageArea
 {
     public class CMSA
     {
-        public static PCAGeometric GetResult(SprinklerOrientation orientation, string pedentCoverage, string sidewallCoverage, string pendentSpacing, string sidewallSpacing)
+        public static PCAGeometric GetResult(SprinklerOrientation orientation, string pendentCoverage, string sidewallCoverage, string pendentSpacing, string sidewallSpacing)
         {
             switch (pendentSpacing)
             {
                 case "12":
-                    switch (pedentCoverage)
+                    switch (pendentCoverage)
                     {
                         case "130":
                             return new PCAGeometric
@@ -37,7 +37,7 @@ namespace PotentialCoverageArea
                         Radius = 0.0
                     };
                 case "3.7":
-                    switch (pedentCoverage)
+                    switch (pendentCoverage)
                     {
                         case "12.1":
                             return new PCAGeometric

@@ -15,7 +15,7 @@ namespace SprinklerCoverage
         /// </summary>
         public static Polyline GetOrientedBoundingBox(Polyline pline, Point3d centroid, double degree)
         {
-            return ModifyAccoringToCenter(DrawBoudningBox(ComputeOrientedBoundingBox(pline, centroid, degree)), centroid);
+            return ModifyAccordingToCenter(DrawBoundingBox(ComputeOrientedBoundingBox(pline, centroid, degree)), centroid);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SprinklerCoverage
             return new Point3d(rotatedX+center.X, rotatedY+center.Y, 0);
         }
 
-        static Polyline DrawBoudningBox(List<Point3d> corners)
+        static Polyline DrawBoundingBox(List<Point3d> corners)
         {
             var pline = new Polyline();
             for(int i = 0; i < corners.Count; i++)
@@ -100,7 +100,7 @@ namespace SprinklerCoverage
         /// the longer half. For example, a side 10 long whose projection falls 3 from one end gives
         /// half-length 7 and a total of 14.
         /// </summary>
-        static Polyline ModifyAccoringToCenter(Polyline initialBoundingBox, Point3d center)
+        static Polyline ModifyAccordingToCenter(Polyline initialBoundingBox, Point3d center)
         {
             var line1 = new Line(initialBoundingBox.GetLineSegmentAt(0).StartPoint, initialBoundingBox.GetLineSegmentAt(0).EndPoint);
             var cl1 = line1.GetClosestPointTo(center, true);

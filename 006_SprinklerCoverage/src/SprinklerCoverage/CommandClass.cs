@@ -25,7 +25,7 @@ namespace SprinklerCoverage
             SelectionFilter filter = new SelectionFilter(new TypedValue[]
             {
                 new TypedValue((int)DxfCode.Start,"HATCH"),
-                new TypedValue((int)DxfCode.LayerName, "NSVLayout")
+                new TypedValue((int)DxfCode.LayerName, NSVLayers.NSVLayout.ToString())
             });
             // Coverage hatches are found only by type and the NSVLayout layer name, which must
             // match the name used when reading previous coverage.
@@ -53,7 +53,7 @@ namespace SprinklerCoverage
 
 
         [CommandMethod("NAC")]
-        public void FincActualCoverage()
+        public void FindActualCoverage()
         {
             try { NSVLIBInitialize.Initialize.INITIALIZE(AppsNames.NSVBAM); }
             catch { return; }
@@ -98,7 +98,7 @@ namespace SprinklerCoverage
 
                     //show only coloring layer with other layers
                     //except Wall layer
-                    layer.OffAllLayersExcetpWall();
+                    layer.OffAllLayersExceptWall();
 
                     SprinklerList.ForEach(s => s.ShowResultOnScreen());
 
@@ -106,7 +106,7 @@ namespace SprinklerCoverage
                     // chosen in the form.
                     Toggler.Toggle("Covered");
 
-                    if (InputData.ShowActulaSprinklerShare)
+                    if (InputData.ShowActualSprinklerShare)
                         Toggler.Toggle("Sprinkler");
 
                     if (InputData.ShowBoundingBox)

@@ -65,9 +65,9 @@ namespace SprinklerCoverage
                             // picked up again.
                             SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
                             {
-                                new TypedValue(0, "HATCH"),
-                                new TypedValue(8, "NSVLayout"),
-                                new TypedValue(62, 150),
+                                new TypedValue((int)DxfCode.Start, "HATCH"),
+                                new TypedValue((int)DxfCode.LayerName, NSVLayers.NSVLayout.ToString()),
+                                new TypedValue((int)DxfCode.Color, 150),
                             });
 
                             // The crossing selection also returns the hatch just drawn for this
@@ -179,8 +179,8 @@ namespace SprinklerCoverage
         {
             SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
             {
-                new TypedValue(0, "LWPOLYLINE"),
-                new TypedValue(8, NSVLayers.NSVWall.ToString())
+                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                new TypedValue((int)DxfCode.LayerName, NSVLayers.NSVWall.ToString())
             });
 
             Editor editor = _doc.Editor;

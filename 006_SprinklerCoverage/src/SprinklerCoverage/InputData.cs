@@ -15,7 +15,7 @@ namespace SprinklerCoverage
         public static string PendentSpacing { get; set; }
         public static LineWeight LineWeight { get; set; }
         public static bool UseLineWeight { get; set; }
-        public static bool ShowActulaSprinklerShare { get; set; }
+        public static bool ShowActualSprinklerShare { get; set; }
         public static bool ShowBoundingBox { get; set; }
         public static bool ShowSxL { get; set; }
         /// <summary>

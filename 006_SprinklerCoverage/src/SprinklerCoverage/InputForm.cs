@@ -46,7 +46,7 @@ namespace SprinklerCoverage
             spacing.Text = InputData.PendentSpacing;
             lineWeight.SelectedItem = InputData.LineWeight;
             useLineWeight.Checked = InputData.UseLineWeight;
-            share.Checked = InputData.ShowActulaSprinklerShare;
+            share.Checked = InputData.ShowActualSprinklerShare;
             box.Checked = InputData.ShowBoundingBox;
             sxl.Checked = InputData.ShowSxL;
             merge.Checked = InputData.MergeHatches;
@@ -60,7 +60,7 @@ namespace SprinklerCoverage
             InputData.PendentSpacing = spacing.Text;
             InputData.LineWeight = (LineWeight)lineWeight.SelectedItem;
             InputData.UseLineWeight = useLineWeight.Checked;
-            InputData.ShowActulaSprinklerShare = share.Checked;
+            InputData.ShowActualSprinklerShare = share.Checked;
             InputData.ShowBoundingBox = box.Checked;
             InputData.ShowSxL = sxl.Checked;
             InputData.MergeHatches = merge.Checked;

@@ -41,8 +41,8 @@ namespace SprinklerCoverage
         /// </summary>
         public static ZalriRex.Polyline Create(Point3d? fixFirstPoint = null) //first point to fix when used to retry
         {
-            Autodesk.AutoCAD.ApplicationServices.Document? currentDocumant = Application.DocumentManager.MdiActiveDocument;
-            Database db = currentDocumant.Database;
+            Autodesk.AutoCAD.ApplicationServices.Document? currentDocument = Application.DocumentManager.MdiActiveDocument;
+            Database db = currentDocument.Database;
             try
             {
 

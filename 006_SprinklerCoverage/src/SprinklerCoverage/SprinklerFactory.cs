@@ -58,7 +58,7 @@ namespace SprinklerCoverage
             // checks.
             foreach (PendentSprinkler sprinkler in sprinklers)
             {
-                sprinkler.SetNeighburs(sprinklers);
+                sprinkler.SetNeighbours(sprinklers);
             }
 
             return sprinklers;

@@ -13,24 +13,24 @@ namespace SprinklerCoverage
         /// <summary>
         /// toggle the visibility of the chosen group of coverage objects
         /// </summary>
-        /// <param name="resutl">the chosen group: Info, Sprinkler, Bounding or Covered</param>
-        public static void Toggle(string resutl)
+        /// <param name="result">the chosen group: Info, Sprinkler, Bounding or Covered</param>
+        public static void Toggle(string result)
         {
             // Names are matched exactly and case-sensitively; any other name leaves toggler null.
             IToggle? toggler = null;
-            if (resutl == "Info")
+            if (result == "Info")
             {
                 toggler = new ToggleInfo();
             }
-            else if (resutl == "Sprinkler")
+            else if (result == "Sprinkler")
             {
                 toggler = new ToggleSprinklerShare();
             }
-            else if (resutl == "Bounding")
+            else if (result == "Bounding")
             {
                 toggler = new ToggleBoundingBox();
             }
-            else if (resutl == "Covered")
+            else if (result == "Covered")
             {
                 toggler = new ToggleCoveredHatch();
             }

@@ -56,7 +56,7 @@ namespace Design_Assistant.Sprinkler
         /// <summary>
         /// represents the region which is uncovered in recent pass.
         /// </summary>
-        protected void FindUncoverdRegion()
+        protected void FindUncoveredRegion()
         {
             UncoveredArea = null;
             ZalriRex.Region region = new ZalriRex.Region(CoveredArea.Clone() as Region);
@@ -80,7 +80,7 @@ namespace Design_Assistant.Sprinkler
                 {
                     SelectionFilter filter = new SelectionFilter(new TypedValue[] {
                     new TypedValue((int)DxfCode.Start,"HATCH"),
-                    new TypedValue((int)DxfCode.LayerName, "NSVLayout")});
+                    new TypedValue((int)DxfCode.LayerName, NSVLayers.NSVLayout.ToString())});
 
                     var res = Doc.Editor.SelectAll(filter);
                     if (res.Status != PromptStatus.OK) return;

@@ -39,7 +39,7 @@ namespace SprinklerCoverage.Sprinkler
             PCA.Rotation = blockRef.Rotation;
         }
 
-        public void SetNeighburs(List<PendentSprinkler> sprinklers) =>
+        public void SetNeighbours(List<PendentSprinkler> sprinklers) =>
             _neighbours = sprinklers.Where(s => s != this && s.Position.DistanceTo(Position) > 1e-9).ToList();
 
         /// <summary>Works out coverage and share and draws them; needs an open top transaction.</summary>
