@@ -127,7 +127,7 @@ namespace InsertBlocks
         /// Orientation filter. Only the second constructor sets it, and it is read only when
         /// _useFullFeature is false.
         /// </summary>
-        private SprinklerOrientation _sprinklerPrientation;
+        private SprinklerOrientation _sprinklerOrientation;
 
         private System.ComponentModel.IContainer components = null;
         private PictureBox PicBox;
@@ -210,7 +210,7 @@ namespace InsertBlocks
             // Both fields must be set before LoadBlockNames, which reads them to choose the
             // filtered query.
             _useFullFeature = false;
-            _sprinklerPrientation = spType;
+            _sprinklerOrientation = spType;
             InitializeComponent();
             KeyPreview = true;
             blockList = new List<string>();
@@ -658,10 +658,10 @@ namespace InsertBlocks
 
             else
             {
-                standardBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.StandardSpray, new HeadsAddress(), _namedDictionary,_sprinklerPrientation);
-                extendedBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.ExtendedCoverage, new HeadsAddress(), _namedDictionary, _sprinklerPrientation);
-                residentialBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Residential, new HeadsAddress(), _namedDictionary, _sprinklerPrientation);
-                dryBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Dry, new HeadsAddress(), _namedDictionary, _sprinklerPrientation);
+                standardBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.StandardSpray, new HeadsAddress(), _namedDictionary,_sprinklerOrientation);
+                extendedBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.ExtendedCoverage, new HeadsAddress(), _namedDictionary, _sprinklerOrientation);
+                residentialBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Residential, new HeadsAddress(), _namedDictionary, _sprinklerOrientation);
+                dryBlkNames = DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Dry, new HeadsAddress(), _namedDictionary, _sprinklerOrientation);
             }
 
 
@@ -847,22 +847,22 @@ namespace InsertBlocks
             else
             {              
 
-                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.StandardSpray, new HeadsAddress(), _namedDictionary,_sprinklerPrientation))
+                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.StandardSpray, new HeadsAddress(), _namedDictionary,_sprinklerOrientation))
                 {
                     standardSprayListBox.Items.Add(s);
                 }
 
-                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.ExtendedCoverage, new HeadsAddress(), _namedDictionary, _sprinklerPrientation))
+                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.ExtendedCoverage, new HeadsAddress(), _namedDictionary, _sprinklerOrientation))
                 {
                     extendedCoverageListBox.Items.Add(s);
                 }
 
-                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Residential, new HeadsAddress(), _namedDictionary, _sprinklerPrientation))
+                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Residential, new HeadsAddress(), _namedDictionary, _sprinklerOrientation))
                 {
                     residentialListBox.Items.Add(s);
                 }
 
-                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Dry, new HeadsAddress(), _namedDictionary, _sprinklerPrientation))
+                foreach (string s in DatabaseUtils.GetBlockNamesFromSideDb(SprinklerCategoryName.Dry, new HeadsAddress(), _namedDictionary, _sprinklerOrientation))
                 {
                     dryListBox.Items.Add(s);
                 }
@@ -898,8 +898,6 @@ namespace InsertBlocks
         private void buttInsert_Click(object sender, EventArgs e)
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
-            Editor ed = doc.Editor;
 
 
             // If an edit is open, its values are applied before insertion, so the drawing and Spec

@@ -32,8 +32,6 @@ namespace GeneralEngineering
             try
             {
                 Document acDoc = Application.DocumentManager.MdiActiveDocument;
-                Database db = acDoc.Database;
-                Editor ed = acDoc.Editor;
 
                 bool unUsedLayerStatus = false;
                 // Constructed for its side effects on layer locking; the instance is not used

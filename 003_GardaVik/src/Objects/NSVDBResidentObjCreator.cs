@@ -105,7 +105,7 @@ namespace GardaVik.Objects
             // replaced or drawn.
             if (reg.Area == 0)
                 return;
-            var newPl = (reg.ToPolyline()[0] as Autodesk.AutoCAD.DatabaseServices.Polyline)!;
+            var newPl = reg.ToPolyline()[0];
             // Old marks are looked up around the snapped outline, before the new mark is drawn, so
             // the new one is not caught by its own search.
             DeleteOldShit(new Polyline(obstaclePl.Clone() as Autodesk.AutoCAD.DatabaseServices.Polyline));
