@@ -15,8 +15,8 @@ public class Line : Autodesk.AutoCAD.DatabaseServices.Line, INSVCustomWrapper
 
     public Line() : base() => AcSweeper.Core.Disposer.AutoDispose(this);
 
-    public Line(Point3d pointer1, Point3d pointer2)
-        : base(pointer1, pointer2) => AcSweeper.Core.Disposer.AutoDispose(this);
+    public Line(Point3d startPoint, Point3d endPoint)
+        : base(startPoint, endPoint) => AcSweeper.Core.Disposer.AutoDispose(this);
 
     /// <summary>
     /// Starts on the placeholder pointer -1 without auto-delete; ReplaceWith supplies the object. A
